@@ -59,7 +59,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
     void Start()
     {
         EventManager.Instance.Register("RefreshUI", OnRefreshUI);
-        EventManager.Instance.Register("OnRefreshPlayer", OnRefreshPlayer);
+        EventManager.Instance.Register("RefreshPlayer", OnRefreshPlayer);
     }
 
         /// <summary>
@@ -82,7 +82,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
     void OnDisable()
     {
         EventManager.Instance.UnRegister("RefreshUI", OnRefreshUI);
-        EventManager.Instance.UnRegister("OnRefreshPlayer", OnRefreshPlayer);
+        EventManager.Instance.UnRegister("RefreshPlayer", OnRefreshPlayer);
     }
 
 

@@ -15,11 +15,11 @@ public class LevelPassPanel : MonoSingleton<LevelPassPanel>
         closeBtn.onClick.AddListener(OnCloseClick);
         openBtn = transform.Find("redbag/open").GetComponent<Button>();
         openBtn.onClick.AddListener(OpenClick);
+        levelText = transform.Find("redbag/level").GetComponent<Text>();
     }
 
     public void Init(string data = null)
     {
-        // levelText is not assigned in Awake, so Init needs it set before it runs.
         levelText.text = "第"+ApplicationData.Instance.CURRENT_LEVEL+"guan";
     }
     private void OnCloseClick()

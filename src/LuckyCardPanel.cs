@@ -30,7 +30,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
     
     private Button rewardBtn;
     private int type;
-    void Start()
+    void Awake()
     {
         closeBtn = transform.Find("close").GetComponent<Button>();
         flowerTrans = transform.Find("title/flower");

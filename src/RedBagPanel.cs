@@ -51,6 +51,17 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         lightTrans = transform.Find("pass/light");
         
         flowerTrans = transform.Find("pass/flower");
+
+        unopenObj = transform.Find("unopen").gameObject;
+        openBtn = transform.Find("unopen/open").GetComponent<Button>();
+        openBtn.onClick.AddListener(OnOpenClick);
+        openObj = transform.Find("open").gameObject;
+        addText = transform.Find("open/add").GetComponent<Text>();
+        infoText = transform.Find("open/info").GetComponent<Text>();
+        btn1 = transform.Find("open/btn1").GetComponent<Button>();
+        btn1.onClick.AddListener(OnClickBtn1);
+        btn2 = transform.Find("open/btn2").GetComponent<Button>();
+        btn2.onClick.AddListener(OnClickBtn2);
         
         
     }
@@ -80,8 +91,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
     }
     
     /// <summary>
-    /// A data value of 3 shows only the pass view. Any other value also touches unopenObj, openObj,
-    /// btn1 and btn2, which Awake never assigns.
+    /// A data value of 3 shows only the pass view. Any other value shows the unopened packet.
     /// </summary>
     public void Init(int  data = 0,int lv=0)
     {

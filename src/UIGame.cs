@@ -840,11 +840,11 @@ public class UIGame : MonoSingleton<UIGame>
     {
         monster.transform.localPosition = Vector3.zero;
 		
-        level = level + 1;
         if (level - 1 == Singleton<ApplicationData>.Instance.CURRENT_LEVEL)
         {
             Singleton<ApplicationData>.Instance.CURRENT_LEVEL += 1;
         }
+        level = level + 1;
         winPanel.SetActive(true);
         Singleton<AudioManager>.Instance.PlayBgAudio("");
         Singleton<MainManager>.Instance.pause = true;

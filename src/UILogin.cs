@@ -50,6 +50,12 @@ public class UILogin : MonoSingleton<UILogin>
         getBtn.onClick.AddListener(OnClickget);
         rewardBtn = transform.Find("bottom/reward").GetComponent<Button>();
         rewardBtn.onClick.AddListener(OnClickReward);
+        rankBtn = transform.Find("bottom/rank").GetComponent<Button>();
+        rankBtn.onClick.AddListener(OnClickRank);
+        signBtn = transform.Find("bottom/sign").GetComponent<Button>();
+        signBtn.onClick.AddListener(OnClickSign);
+        rankPanelObj = transform.parent.Find("rankPanel").gameObject;
+        signPanelObj = transform.parent.Find("signPanel").gameObject;
         coinText = transform.Find("top/coin/coin/count").GetComponent<Text>();
         energyText = transform.Find("top/power/power/count").GetComponent<Text>();
         addEnergyBtn= transform.Find("top/power/addBtn").GetComponent<Button>();

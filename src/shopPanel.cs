@@ -116,6 +116,7 @@ public class shopPanel : MonoSingleton<shopPanel>
                     monsterTrans.GetChild(monsterLlist[i]).GetChild(4).gameObject.SetActive(true);
                 }
                 current_selected = (int) data["select_id"];
+                postid = current_selected;
                 monsterTrans.GetChild(current_selected).GetComponent<Toggle>().isOn = true;
                 monsterTrans.GetChild(current_selected).GetChild(3).gameObject.SetActive(true);
                 monsterTrans.GetChild(current_selected).GetChild(4).gameObject.SetActive(false);
