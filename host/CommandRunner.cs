@@ -23,9 +23,12 @@ public class CommandRunner
         Application.persistentDataPath = persistentPath;
         PlayerLoop.LoadScene();
         new GameObject("Singleton").AddComponent<NativeHelperCallBack>();
+        // The panels wake once all of them are in place, as a scene's objects do.
         var canvas = new GameObject("Canvas");
+        canvas.SetActive(false);
         foreach (var panel in scenePanels)
             Object.Instantiate(Resources.Load<GameObject>("Scene/" + panel), canvas.transform).name = panel;
+        canvas.SetActive(true);
         PlayerLoop.Frame();
     }
 
@@ -33,18 +36,21 @@ public class CommandRunner
     {
         var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return;
-        var target = words.Length > 1 && words[0] != "wait" ? Find(words[1]) : null;
+        // A path may hold spaces ("Scroll View"): it runs to the end, or to the last word for scroll.
+        string path = words.Length < 2 || words[0] == "send" ? words.ElementAtOrDefault(1)
+            : string.Join(" ", words.Skip(1).Take(words.Length - (words[0] == "scroll" ? 2 : 1)));
+        var target = words.Length > 1 && words[0] != "wait" ? Find(path) : null;
         if (words.Length > 1 && words[0] != "wait" && target == null)
-            output.WriteLine("no object at " + words[1]);
+            output.WriteLine("no object at " + path);
         else if (target != null && "click down enter scroll".Contains(words[0]) && !target.activeInHierarchy)
-            output.WriteLine("not active: " + words[1]);
+            output.WriteLine("not active: " + path);
         else switch (words[0])
         {
             case "click": PlayerLoop.Click(target); break;
             case "down": PlayerLoop.PointerDown(target); break;
             case "enter": PlayerLoop.PointerEnter(target); break;
             case "up": PlayerLoop.PointerUp(); break;
-            case "scroll": target.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, float.Parse(words[2], CultureInfo.InvariantCulture)); break;
+            case "scroll": target.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, float.Parse(words.Last(), CultureInfo.InvariantCulture)); break;
             case "open": target.SetActive(true); target.transform.SetAsLastSibling(); break;
             case "send": target.SendMessage(words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null); break;
             case "wait":

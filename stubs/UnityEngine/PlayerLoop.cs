@@ -24,7 +24,7 @@ namespace UnityEngine
         /// <summary>Destroys every object of the scene, as loading a new scene does.</summary>
         public static void LoadScene()
         {
-            foreach (var root in roots.ToArray()) DestroyNow(root);
+            foreach (var root in roots.ToArray().Reverse()) DestroyNow(root);
             routines.Clear();
             pendingDestroy.Clear();
             pressed = null;
