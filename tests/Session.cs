@@ -23,6 +23,8 @@ public sealed class Session : IDisposable
 
     public Session()
     {
+        // A fresh program: the level table is static and would outlive the last test's scene.
+        LevelConfig.levelDic.Clear();
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
