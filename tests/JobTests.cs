@@ -177,9 +177,7 @@ public class JobTests
     public void RedPacketAfterAThirdLevelClaimsCoinsAndEnergyAndClosesBackToTheGame()
     {
         using var s = new Session();
-        s.Call("game/curr_level?level=2");
-        s.Launch();
-        s.OpenLevels();
+        s.OpenLevels(2);
         s.Run("click " + Items + "2", "wait 0.2");
         s.Drag(0, 1, 2, 3, 4, 5);
         const string bag = "Canvas/redBagPanel(Clone)/";
@@ -198,9 +196,7 @@ public class JobTests
     public void RedPacketInitWithAnotherValueOpensDoublesAndGivesEnergy()
     {
         using var s = new Session();
-        s.Call("game/curr_level?level=2");
-        s.Launch();
-        s.OpenLevels();
+        s.OpenLevels(2);
         s.Run("click " + Items + "2", "wait 0.2");
         s.Drag(0, 1, 2, 3, 4, 5);
         const string bag = "Canvas/redBagPanel(Clone)/";

@@ -11,9 +11,7 @@ public class RuleTests
     public void PathIgnoresDiagonalAndFarCellsUndoesAStepBackAndRewindsToATappedCell()
     {
         using var s = new Session();
-        s.Call("game/curr_level?level=4");
-        s.Launch();
-        s.OpenLevels();
+        s.OpenLevels(4);
         s.Run("click " + Items + "4", "wait 0.2");
         s.Run("down " + Game + "middle/Grid/0", "enter " + Game + "middle/Grid/1", "enter " + Game + "middle/Grid/3");
         Assert.True(Cell(1).isPlayer && !Cell(3).isPlayer);

@@ -60,9 +60,15 @@ public sealed class Session : IDisposable
         return Run(commands);
     }
 
-    /// <summary>Closes the lucky cards, passes the first start's level-1 guide and opens the level select.</summary>
-    public void OpenLevels()
+    /// <summary>Closes the lucky cards, passes the first start's level-1 guide and opens the level
+    /// select, the server first told of the levels passed.</summary>
+    public void OpenLevels(int passed = 0)
     {
+        if (passed > 0)
+        {
+            Call("game/curr_level?level=" + passed);
+            Launch();
+        }
         Run("click Canvas/luckyCardPanel/close", "click " + Home + "middle/start", "click " + Game + "bottom/home", "wait 0.2",
             "click " + Home + "middle/start", "wait 0.2");
     }

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static void Destroy(Object o) => PlayerLoop.pendingDestroy.Add(o);
         public static void DestroyImmediate(Object o) => PlayerLoop.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o) { }
-        public static T Instantiate<T>(T original) where T : Object => PlayerLoop.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => PlayerLoop.Clone(original, parent);
         public static T FindObjectOfType<T>() where T : Object =>
             PlayerLoop.SceneObjects().SelectMany(g => g.components).OfType<T>()

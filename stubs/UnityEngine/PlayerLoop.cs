@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<Routine> routines = new List<Routine>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
-        static GameObject pressed;
         public static int frameCount { get; private set; }
 
         sealed class Routine { public MonoBehaviour owner; public IEnumerator body; public int frame; public float time; }
@@ -27,7 +26,6 @@ namespace UnityEngine
             foreach (var root in roots.ToArray().Reverse()) DestroyNow(root);
             routines.Clear();
             pendingDestroy.Clear();
-            pressed = null;
             Input.mouseUp = false;
         }
 
@@ -49,16 +47,12 @@ namespace UnityEngine
             Input.mouseUp = false;
         }
 
-        public static void PointerDown(GameObject target)
-        {
-            pressed = target;
-            Dispatch<IPointerDownHandler>(target, (h, e) => h.OnPointerDown(e));
-        }
+        public static void PointerDown(GameObject target) => Dispatch<IPointerDownHandler>(target, (h, e) => h.OnPointerDown(e));
 
         public static void PointerEnter(GameObject target) => Dispatch<IPointerEnterHandler>(target, (h, e) => h.OnPointerEnter(e));
 
         /// <summary>Releases the pointer: Input.GetMouseButtonUp(0) is true during the next frame.</summary>
-        public static void PointerUp() { pressed = null; Input.mouseUp = true; }
+        public static void PointerUp() => Input.mouseUp = true;
 
         public static void Click(GameObject target)
         {
