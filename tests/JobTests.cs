@@ -8,6 +8,8 @@ using static Session;
 /// <summary>One test a job, each played from the host's commands against the server stand-in.</summary>
 public class JobTests
 {
+    const string bag = "Canvas/redBagPanel(Clone)/";
+
     [Fact]
     public void LaunchShowsLuckyCardsOverHomeWithThePlayersFiguresAndASecondLaunchIsTheSamePlayer()
     {
@@ -177,10 +179,7 @@ public class JobTests
     public void RedPacketAfterAThirdLevelClaimsCoinsAndEnergyAndClosesBackToTheGame()
     {
         using var s = new Session();
-        s.OpenLevels(2);
-        s.Run("click " + Items + "2", "wait 0.2");
-        s.Drag(0, 1, 2, 3, 4, 5);
-        const string bag = "Canvas/redBagPanel(Clone)/";
+        s.ClearLevelThree();
         Assert.True(Shown(bag + "pass") && !Shown(bag + "close/close"));
         s.Run("wait 3");
         Assert.True(Shown(bag + "close/close"));
@@ -196,10 +195,7 @@ public class JobTests
     public void RedPacketInitWithAnotherValueOpensDoublesAndGivesEnergy()
     {
         using var s = new Session();
-        s.OpenLevels(2);
-        s.Run("click " + Items + "2", "wait 0.2");
-        s.Drag(0, 1, 2, 3, 4, 5);
-        const string bag = "Canvas/redBagPanel(Clone)/";
+        s.ClearLevelThree();
         s.Run("send Canvas/redBagPanel(Clone) Init 0");
         Assert.True(Shown(bag + "unopen") && !Shown(bag + "open") && !Shown(bag + "pass"));
         s.Run("click " + bag + "unopen/open", "wait 0.2");

@@ -73,6 +73,14 @@ public sealed class Session : IDisposable
             "click " + Home + "middle/start", "wait 0.2");
     }
 
+    /// <summary>Plays level 3 from the level select, whose first clear (s=3) opens the red packet.</summary>
+    public void ClearLevelThree()
+    {
+        OpenLevels(2);
+        Run("click " + Items + "2", "wait 0.2");
+        Drag(0, 1, 2, 3, 4, 5);
+    }
+
     public static string Text(string path) => CommandRunner.Find(path).GetComponent<Text>().text;
 
     public static bool Shown(string path)

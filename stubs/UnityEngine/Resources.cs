@@ -99,8 +99,9 @@ namespace UnityEngine
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             var field = component.GetType().GetField(name, all);
+            var property = field == null ? component.GetType().GetProperty(name, all) : null;
             if (field != null) field.SetValue(component, Parse(value, field.FieldType, top));
-            else component.GetType().GetProperty(name, all).SetValue(component, Parse(value, component.GetType().GetProperty(name, all).PropertyType, top));
+            else property.SetValue(component, Parse(value, property.PropertyType, top));
         }
 
         static object Parse(string value, Type type, Transform top)
