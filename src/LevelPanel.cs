@@ -79,7 +79,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
     {
         GetLevelList();
     }
-    void OnDisable()
+    void OnDestroy()
     {
         EventManager.Instance.UnRegister("RefreshUI", OnRefreshUI);
         EventManager.Instance.UnRegister("RefreshPlayer", OnRefreshPlayer);
@@ -214,8 +214,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             UIGame.Instance.Init(int.Parse(item.name) + 1, ApplicationData.Instance.SELECT_MAONSTERINT);
             gamePanelObj.SetActive(true);
             gamePanelObj.transform.SetAsLastSibling();
-            // Hiding this panel runs OnDisable, which drops the event registrations; Start does
-            // not run again on re-enable.
+            // The event registrations from Start stay while the panel is hidden; OnDestroy drops them.
             this.gameObject.SetActive(false);
         });
         int count = 0;
@@ -355,6 +354,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             else
             {
                 Debug.LogError("APIRquest Error");
+                if (!isPageOne) pageCount--;
             }
             isLoading = false;
         });

@@ -85,6 +85,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             Button handbtn = freeCardList[i].GetComponent<Button>();
             // The captured handbtn is a new local on each loop pass, so each delegate receives its
             // own card rather than the last one.
+            handbtn.onClick.RemoveAllListeners();
             handbtn.onClick.AddListener(delegate ()
             {
                 print(handbtn.gameObject.name);
@@ -100,6 +101,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             videoCardLiat[i].transform.GetChild(1).localEulerAngles = new Vector3(0, 0, 0);
             videoCardLiat[i].GetComponent<cardState>().state = CardState.unopen;
             Button handbtn = videoCardLiat[i].GetComponent<Button>();
+            handbtn.onClick.RemoveAllListeners();
             handbtn.onClick.AddListener(delegate ()
             {
                 videoCardstartTurn(handbtn.gameObject);

@@ -123,6 +123,8 @@ public class UIGame : MonoSingleton<UIGame>
 		tailIamge.SetNativeSize();
 		levelInfo = LevelConfig.levelDic[level];
 		selectedItemList.Clear();
+		tipsLoad.Clear();
+		tipsLoad.Add(levelInfo.player.h * 6 + levelInfo.player.v);
 
 		foreach (var item in itemList)
 		{

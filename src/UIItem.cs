@@ -106,6 +106,8 @@ public class UIItem : MonoBehaviour {
     /// <param name="init">是否是初始化</param>
     public void SetBg(bool isShow, int type=0, float time=0, bool init=false) {
         isShowBg = isShow;
+        // A highlight tween still running would finish after this one and undo it.
+        bgTrans.DOKill();
         if (isShow) {
             bgImage.gameObject.SetActive(true);
             Vector2 vector = new Vector2(0.5f, 0.5f);

@@ -220,6 +220,7 @@ public class shopPanel : MonoSingleton<shopPanel>
           
         }
         
+        int master_id = unlock_selected;
         Dictionary<string, string> d3=new Dictionary<string, string>();
         d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
         d3.Add("master_id",unlock_selected.ToString());
@@ -227,18 +228,18 @@ public class shopPanel : MonoSingleton<shopPanel>
         {
             if (isSuccess)
             {
-                monsterTrans.GetChild(unlock_selected).GetChild(2).gameObject.SetActive(false);
-                monsterTrans.GetChild(unlock_selected).GetChild(3).gameObject.SetActive(true);
-                monsterTrans.GetChild(unlock_selected).GetChild(4).gameObject.SetActive(false);
-                monsterLlist.Add(unlock_selected);
-                postid = unlock_selected;
+                monsterTrans.GetChild(master_id).GetChild(2).gameObject.SetActive(false);
+                monsterTrans.GetChild(master_id).GetChild(3).gameObject.SetActive(true);
+                monsterTrans.GetChild(master_id).GetChild(4).gameObject.SetActive(false);
+                monsterLlist.Add(master_id);
+                postid = master_id;
                 // Coins drop locally on success, then set_dec reports the same amount. A failed
                 // report is only logged and the local total stays lowered.
-                Singleton<ApplicationData>.Instance.COIN -= monsterDic[unlock_selected];
+                Singleton<ApplicationData>.Instance.COIN -= monsterDic[master_id];
                 Dictionary<string, string> data=new Dictionary<string, string>();
                 data.Add("uid", Singleton<ApplicationData>.Instance.UID);
                 data.Add("type", "gold");
-                data.Add("num", monsterDic[unlock_selected].ToString());
+                data.Add("num", monsterDic[master_id].ToString());
                 APIRequest.Create("").Send(BestHTTP.HTTPMethods.Post, "game/set_dec", data, (apiRequest1, isSuccess1, responseText1) =>
                 {
                     if (!isSuccess1)

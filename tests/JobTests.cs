@@ -54,7 +54,9 @@ public class JobTests
         s.Run("click " + Items + "0", "wait 0.2");
         Assert.Equal("第1关", Text(Game + "top/title/Text"));
         Assert.Equal(4, s.Figure("muscle"));
-        s.Run("click " + Game + "top/back", "click " + Levels + "top/close");
+        s.Run("click " + Game + "top/back", "click " + Levels + "top/power/addBtn", "click Canvas/addPowerPanel(Clone)/Image/Button", "wait 0.2");
+        Assert.Equal("体力 x 9", Text(Levels + "top/power/power/count"));
+        s.Run("click " + Levels + "top/close");
         Assert.True(Shown(Home + "middle/start"));
     }
 
@@ -118,9 +120,14 @@ public class JobTests
         string time = Text(Game + "top/time");
         s.Run("wait 2");
         Assert.Equal(time, Text(Game + "top/time"));
-        s.Run("wait 1.5", "click Canvas/addPowerPanel(Clone)/close/close", "click " + Game + "bottom/shop");
+        s.Run("wait 1.5", "click Canvas/addPowerPanel(Clone)/close/close");
+        s.Drag(19, 20);
+        s.Run("click " + Game + "bottom/shop");
         Assert.True(Shown("Canvas/shopPanel(Clone)/monsters"));
-        s.Run("click Canvas/shopPanel(Clone)/back", "wait 0.2", "click " + Game + "bottom/home");
+        // Closing the shop resets the board, so a cell of the old path is no longer on it.
+        s.Run("click Canvas/shopPanel(Clone)/back", "wait 0.2", "down " + Game + "middle/Grid/20", "wait 0.2");
+        Assert.False(CommandRunner.Find(Game + "middle/Grid/20").GetComponent<UIItem>().isPlayer);
+        s.Run("click " + Game + "bottom/home");
         Assert.True(Shown(Home + "middle/start") && !Shown(Game + "middle"));
         s.Run("click " + Home + "middle/start", "wait 0.2", "click " + Items + "0", "wait 0.2", "click " + Game + "top/back");
         Assert.True(Shown(Levels + "middle") && !Shown(Game + "middle"));
@@ -150,13 +157,16 @@ public class JobTests
         const string shop = "Canvas/shopPanel(Clone)/";
         Assert.Equal("300", Text(shop + "monsters/3/price/count"));
         Assert.True(Shown(shop + "monsters/0/selected") && Shown(shop + "monsters/0") && !Shown(shop + "monsters/0/price"));
-        s.Run("click " + shop + "monsters/1", "click " + shop + "unLcokBtn", "wait 0.2");
+        s.Run("click " + shop + "monsters/1");
+        // Another monster tapped before the unlock's answer: the unlock stays with the first.
+        PlayerLoop.Click(CommandRunner.Find(shop + "unLcokBtn"));
+        s.Run("click " + shop + "monsters/2", "wait 0.2");
         Assert.Equal(0, s.Figure("gold"));
-        Assert.True(Shown(shop + "monsters/1/selected"));
+        Assert.True(Shown(shop + "monsters/1/selected") && Shown(shop + "monsters/2/price"));
         Assert.Contains("金币不够啦！", s.Run("click " + shop + "unLcokBtn", "wait 0.1", "show Canvas/DialogPanel"));
         s.Run("click " + shop + "getCoinBtn", "wait 2.5");
         Assert.Equal("100", Text(shop + "coin/count"));
-        Assert.Contains("已经解锁啦！", s.Run("click " + shop + "unLcokBtn", "wait 0.1", "show Canvas/DialogPanel"));
+        Assert.Contains("已经解锁啦！", s.Run("click " + shop + "monsters/1", "click " + shop + "unLcokBtn", "wait 0.1", "show Canvas/DialogPanel"));
         s.Run("click " + shop + "back", "wait 0.2");
         Assert.Equal(1, s.Figure("master_id"));
         Assert.Equal(1, ApplicationData.Instance.SELECT_MAONSTERINT);
@@ -244,6 +254,8 @@ public class JobTests
         Assert.Equal(2, s.Call("tuixy/page")["page"][0]["child"].Count);
         s.Run("click " + cards + "close");
         Assert.False(Shown("Canvas/luckyCardPanel"));
+        // Reopened, a card answers its click once.
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(s.Run("open Canvas/luckyCardPanel", "click " + cards + "2"), @"\[Log\] 2\r?\n"));
     }
 
     [Fact]

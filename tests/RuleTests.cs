@@ -22,6 +22,10 @@ public class RuleTests
         Assert.DoesNotContain("plays show", s.Run("up", "wait 0.2"));
         s.Run("click " + Game + "middle/Grid/1", "wait 0.5");
         Assert.True(Cell(1).isPlayer && !Cell(2).isShowBg && Cell(0).isShowBg);
+        // A step on and back within one frame leaves no highlight once the tweens end.
+        PlayerLoop.PointerEnter(CommandRunner.Find(Game + "middle/Grid/2"));
+        s.Run("enter " + Game + "middle/Grid/1", "wait 0.5");
+        Assert.False(Shown(Game + "middle/Grid/1/bg"));
     }
 
     [Fact]
@@ -68,11 +72,15 @@ public class RuleTests
     }
 
     [Fact]
-    public void TheLastPageLoadsOnceAndTheListStopsThere()
+    public void AFailedPageIsAskedForAgainAndTheLastPageLoadsOnceAndTheListStopsThere()
     {
         using var s = new Session();
         s.OpenLevels();
-        s.Run("scroll " + Levels + "middle/Grid/ViewPort 0", "wait 0.2", "scroll " + Levels + "middle/Grid/ViewPort 0.5", "scroll " + Levels + "middle/Grid/ViewPort 0", "wait 0.2");
+        // A failed page is asked for again on the next scroll.
+        APIRequest.BaseUrl = s.Server.Address + "down/";
+        s.Run("scroll " + Levels + "middle/Grid/ViewPort 0", "wait 0.2");
+        APIRequest.BaseUrl = s.Server.Address;
+        s.Run("scroll " + Levels + "middle/Grid/ViewPort 0.5", "scroll " + Levels + "middle/Grid/ViewPort 0", "wait 0.2", "scroll " + Levels + "middle/Grid/ViewPort 0.5", "scroll " + Levels + "middle/Grid/ViewPort 0", "wait 0.2");
         Assert.Equal(25, CommandRunner.Find(Items.TrimEnd('/')).transform.childCount);
         Assert.Equal(25, LevelConfig.levelDic.Count);
         Assert.True(CommandRunner.Find(Items + "24/load/27").activeSelf && !CommandRunner.Find(Items + "24/load/28").activeSelf);
