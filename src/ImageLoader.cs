@@ -207,6 +207,7 @@ public class ImageLoader : Singleton<ImageLoader> {
         {
             if (!tmp.Key.StartsWith("http"))
             {
+                UnityEngine.Object.DestroyImmediate(tmp.Value.texture);
                 UnityEngine.Object.DestroyImmediate(tmp.Value);
                 removeList.Add(tmp.Key);
             }

@@ -382,7 +382,9 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
                 yield return new WaitForSeconds(0.3f);
                 transform.Find("5").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
                 transform.Find("6").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
-                transform.Find("5").GetChild(2).DORotate(new Vector3(0, 360, 0), 0);
+                transform.Find("5").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("6").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("5").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 transform.Find("6").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 break;
             case "5":
@@ -394,7 +396,9 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
                 yield return new WaitForSeconds(0.3f);
                 transform.Find("4").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
                 transform.Find("6").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
-                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 360, 0), 0);
+                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("6").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 transform.Find("6").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 break;
             case "6":
@@ -406,7 +410,9 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
                 yield return new WaitForSeconds(0.3f);
                 transform.Find("4").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
                 transform.Find("5").GetChild(0).DORotate(new Vector3(0, 0, 0), 0.3f);
-                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 360, 0), 0);
+                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("5").GetChild(2).DORotate(new Vector3(0, 270, 0), 0);
+                transform.Find("4").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 transform.Find("5").GetChild(2).DORotate(new Vector3(0, 360, 0), 0.3f);
                 break;
         }

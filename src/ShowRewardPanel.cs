@@ -140,7 +140,8 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
     /// <param name="ison"></param>
     void OnVauleChange(Toggle tog, bool ison)
     {
-        ison = true;
+        // Only the toggle turned on sends its selection; the one the group turns off does not.
+        if (!ison) return;
         // The toggle's name is the tmp_id given when it was built.
         id = int.Parse(tog.gameObject.name);
         Dictionary<string, string> dic = new Dictionary<string, string>();
@@ -237,6 +238,12 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         dic2.Add("tap", id.ToString());
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Post, "tuixy/ssubmit", dic2, (apiRequest, isSuccess, responseText) =>
         {
+            // No answer at all: nothing to parse. A refusal still carries its message.
+            if (responseText == null)
+            {
+                Debug.LogError("APIRquest Error");
+                return;
+            }
             var json = JSON.Parse(responseText);
             // On code 200 the list is rebuilt so redeemed pieces no longer show.
             if (json["code"] == 200)

@@ -103,6 +103,7 @@ public class UIGame : MonoSingleton<UIGame>
         monsterImage.sprite = monsterList[mid];
         tailIamge.sprite = tailLiat[mid];
         tailIamge.SetNativeSize();
+        tailTrans.DOKill();
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
     }
 	private void OnRefreshUI(params object[] para)
@@ -306,6 +307,7 @@ public class UIGame : MonoSingleton<UIGame>
         selectedItemList.Clear();
         handTrans.gameObject.SetActive(false);
         monsterTrans.DORotate(Vector3.zero, 0);
+        tailTrans.DOKill();
         tailTrans.DORotate(Vector3.zero, 0);
         tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).transform.localPosition + new Vector3(0f, 48f, 0f);
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
@@ -545,11 +547,14 @@ public class UIGame : MonoSingleton<UIGame>
             // Tapping a cell already on the path rewinds the monster back to that cell.
             if (tipsLoad.Contains(int.Parse(item.name)))
             {
+                // A rewind still running stops first, so two never shorten the path together.
+                StopAllCoroutines();
                 StartCoroutine(retrunPointPos(int.Parse(item.name)));
                 monsterTrans.DORotate(Vector3.zero, 0);
                 // Rewinding to the start cell also puts the tail back above the start, facing up.
                 if (item.name == tipsLoad[0].ToString())
                 {
+                    tailTrans.DOKill();
                     tailTrans.DORotate(Vector3.zero, 0);
                     tailTrans.localPosition = item.transform.localPosition + new Vector3(0f, 48f, 0f);
                     tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
@@ -616,6 +621,7 @@ public class UIGame : MonoSingleton<UIGame>
             {
                 monsterTrans.DORotate(new Vector3(0, 0, 0), 0);
                 tailTrans.localPosition = item.transform.localPosition + new Vector3(0f, 48f, 0f);
+                tailTrans.DOKill();
                 tailTrans.DORotate(new Vector3(0, 0, 0), 0);
                 tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
             }
@@ -629,6 +635,7 @@ public class UIGame : MonoSingleton<UIGame>
             if (tipsLoad.Count == 1)
             {
                 tailTrans.localPosition = selectedItem.transform.localPosition + new Vector3(0f, 48f, 0f);
+                tailTrans.DOKill();
                 tailTrans.DORotate(new Vector3(0, 0, 0), 0);
                 tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
             }
@@ -639,6 +646,7 @@ public class UIGame : MonoSingleton<UIGame>
             if (tipsLoad.Count == 1)
             {
                 tailTrans.localPosition = selectedItem.transform.localPosition + new Vector3(0f, -48f, 0f);
+                tailTrans.DOKill();
                 tailTrans.DORotate(new Vector3(0, 0, 180), 0);
                 tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
             }
@@ -649,6 +657,7 @@ public class UIGame : MonoSingleton<UIGame>
             if (tipsLoad.Count == 1)
             {
                 tailTrans.localPosition = selectedItem.transform.localPosition + new Vector3(-48f, 0f, 0f);
+                tailTrans.DOKill();
                 tailTrans.DORotate(new Vector3(0, 0, 90), 0);
                 tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
             }
@@ -659,6 +668,7 @@ public class UIGame : MonoSingleton<UIGame>
             if (tipsLoad.Count == 1)
             {
                 tailTrans.localPosition = selectedItem.transform.localPosition + new Vector3(48f, 0f, 0f);
+                tailTrans.DOKill();
                 tailTrans.DORotate(new Vector3(0, 0, -90), 0);
                 tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
             }
@@ -896,8 +906,10 @@ public class UIGame : MonoSingleton<UIGame>
     //提示
     private void Tip()
     {
+        StopAllCoroutines();
         StartCoroutine(retrunPointPos(tipsLoad[0]));
         monsterTrans.DORotate(Vector3.zero, 0);
+        tailTrans.DOKill();
         tailTrans.DORotate(Vector3.zero, 0);
         tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).transform.localPosition +new Vector3(0f,48f,0f);
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0,0,30), 1).SetLoops(-1, LoopType.Yoyo);

@@ -128,11 +128,11 @@ public class shopPanel : MonoSingleton<shopPanel>
             }
         });
 
-        // Each Init adds another click listener, so opening the shop n times runs onClickItemDown
-        // n times per press.
+        // Each Init replaces the click listener, so a press runs onClickItemDown once.
         for (int i = 0; i < 12; i++)
         {
             GameObject getObj = monsterTrans.GetChild(i).gameObject;
+            getObj.GetComponent<LongPressOrClickEventtrigger>().onClickDown.RemoveAllListeners();
             getObj.GetComponent<LongPressOrClickEventtrigger>().onClickDown.AddListener(() => { onClickItemDown(getObj);});
             
         }
@@ -202,7 +202,8 @@ public class shopPanel : MonoSingleton<shopPanel>
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         // Price check first. Example: 80 coins against a price of 100 gives -20, so it refuses.
-        // unlock_selected indexes the prices, so it must be below their count.
+        // Before the prices have arrived there is nothing to unlock.
+        if (unlock_selected >= monsterDic.Count) return;
         if (Singleton<ApplicationData>.Instance.COIN - monsterDic[unlock_selected] < 0)
         {
             MonoSingleton<DialogPanel>.Instance.showDialog("金币不够啦！");

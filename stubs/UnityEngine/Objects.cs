@@ -117,6 +117,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) =>
             PlayerLoop.StartCoroutine(this, (IEnumerator)PlayerLoop.FindMethod(GetType(), methodName, 0).Invoke(this, null));
+        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
         public static void print(object message) => Debug.Log(message);
     }
 
