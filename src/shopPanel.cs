@@ -201,9 +201,9 @@ public class shopPanel : MonoSingleton<shopPanel>
     private void OnClickLock()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
-        // Price check first. Example: 80 coins against a price of 100 gives -20, so it refuses.
         // Before the prices have arrived there is nothing to unlock.
         if (unlock_selected >= monsterDic.Count) return;
+        // Price check first. Example: 80 coins against a price of 100 gives -20, so it refuses.
         if (Singleton<ApplicationData>.Instance.COIN - monsterDic[unlock_selected] < 0)
         {
             MonoSingleton<DialogPanel>.Instance.showDialog("金币不够啦！");

@@ -104,11 +104,11 @@ public class JobTests
         Assert.Equal(90, s.Figure("gold"));
         Assert.Equal("90", Text(Game + "top/coin/coin/count"));
         Assert.True(Shown(Game + "middle/Grid/1/tip") && Shown(Game + "middle/Grid/2/tip") && !Shown(Game + "middle/Grid/3/tip"));
-        Assert.False(CommandRunner.Find(Game + "middle/Grid/0").GetComponent<UIItem>().isShowBg);
+        Assert.False(Cell(0).isShowBg);
         s.Drag(0, 1);
         Assert.Contains("观看成功，继续闯关吧～", s.Run("click " + Game + "bottom/video", "wait 0.5", "show Canvas/DialogPanel"));
-        Assert.False(CommandRunner.Find(Game + "middle/Grid/0").GetComponent<UIItem>().isShowBg);
-        Assert.True(CommandRunner.Find(Game + "middle/Grid/0").GetComponent<UIItem>().isPlayer);
+        Assert.False(Cell(0).isShowBg);
+        Assert.True(Cell(0).isPlayer);
     }
 
     [Fact]
@@ -126,7 +126,7 @@ public class JobTests
         Assert.True(Shown("Canvas/shopPanel(Clone)/monsters"));
         // Closing the shop resets the board, so a cell of the old path is no longer on it.
         s.Run("click Canvas/shopPanel(Clone)/back", "wait 0.2", "down " + Game + "middle/Grid/20", "wait 0.2");
-        Assert.False(CommandRunner.Find(Game + "middle/Grid/20").GetComponent<UIItem>().isPlayer);
+        Assert.False(Cell(20).isPlayer);
         s.Run("click " + Game + "bottom/home");
         Assert.True(Shown(Home + "middle/start") && !Shown(Game + "middle"));
         s.Run("click " + Home + "middle/start", "wait 0.2", "click " + Items + "0", "wait 0.2", "click " + Game + "top/back");

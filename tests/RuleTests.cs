@@ -5,8 +5,6 @@ using static Session;
 /// <summary>The rules that the jobs rest on: the path, the win count, hints, energy, paging, redeeming.</summary>
 public class RuleTests
 {
-    static UIItem Cell(int index) => CommandRunner.Find(Game + "middle/Grid/" + index).GetComponent<UIItem>();
-
     [Fact]
     public void PathIgnoresDiagonalAndFarCellsUndoesAStepBackAndRewindsToATappedCell()
     {

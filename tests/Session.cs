@@ -83,6 +83,8 @@ public sealed class Session : IDisposable
 
     public static string Text(string path) => CommandRunner.Find(path).GetComponent<Text>().text;
 
+    public static UIItem Cell(int index) => CommandRunner.Find(Game + "middle/Grid/" + index).GetComponent<UIItem>();
+
     public static bool Shown(string path)
     {
         var go = CommandRunner.Find(path);
