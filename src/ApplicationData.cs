@@ -9,7 +9,7 @@ public class ApplicationData : Singleton<ApplicationData>
     public int COIN;
     public int ENERGY;
     public int CURRENT_LEVEL;
-    public int SELECT_MAONSTERINT;
+    public int SELECT_MONSTERINT;
     public int SELECT_REWARDINT;
     public int maxCount;
 

@@ -54,7 +54,7 @@ public class AudioManager : Singleton<AudioManager>
     /// <summary>
     /// Turns music and effects off or back on.
     /// </summary>
-    public void OpenVioce()
+    public void OpenVoice()
     {
         isPlay = !isPlay;
         if (!isPlay)

@@ -11,7 +11,7 @@ using DG.Tweening;
 /// </summary>
 public class LevelPanel : MonoSingleton<LevelPanel>
 {
-    private GameObject warpContnetObj;
+    private GameObject warpContentObj;
     private GameObject dialogObj;
     private UIWarpContent warpContent;
     private RoadInfo roadInfo;
@@ -29,7 +29,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
     private Button addEnergyBtn;
     void Awake()
     {
-        warpContnetObj = transform.Find("middle/Grid/ViewPort").gameObject;
+        warpContentObj = transform.Find("middle/Grid/ViewPort").gameObject;
         contentTrans = transform.Find("middle/Grid/ViewPort/Content").GetComponent<RectTransform>();
         closeBtn = transform.Find("top/close").GetComponent<Button>();
         closeBtn.onClick.AddListener(OnCloseClick);
@@ -211,7 +211,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             gamePanelObj = MainManager.Instance.panelList["gamePanel"];
             // levelDic is keyed 1-based while list indices are 0-based, so item 0 opens level 1.
             UIGame.Instance.TimeInterVal = LevelConfig.levelDic[int.Parse(item.name) + 1].timeList;
-            UIGame.Instance.Init(int.Parse(item.name) + 1, ApplicationData.Instance.SELECT_MAONSTERINT);
+            UIGame.Instance.Init(int.Parse(item.name) + 1, ApplicationData.Instance.SELECT_MONSTERINT);
             gamePanelObj.SetActive(true);
             gamePanelObj.transform.SetAsLastSibling();
             // The event registrations from Start stay while the panel is hidden; OnDestroy drops them.
@@ -288,7 +288,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
         }
         if (warpContent == null)
         {
-            warpContent = warpContnetObj.GetComponent<UIWarpContent>();
+            warpContent = warpContentObj.GetComponent<UIWarpContent>();
         }
         // The last page asks for only the remaining levels, e.g. maxCount 45 with 40 loaded gives
         // 5.

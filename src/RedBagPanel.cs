@@ -32,7 +32,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
     
     private int gold=0;
     private int muscle=0;
-    private int doub=0;
+    private int doubleId=0;
     private int type=0;
 
     private Transform lightTrans;
@@ -160,7 +160,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
                 JSONNode jsonResponse = JSON.Parse(responseText)["data"];
                 gold = (int) jsonResponse["gold"];
                 muscle = (int) jsonResponse["muscle"];
-                doub = (int) jsonResponse["double_id"];
+                doubleId = (int) jsonResponse["double_id"];
                 unopenObj.SetActive(false);
                 openObj.SetActive(true);
                 // The coin total is updated on the client only once the server confirms.
@@ -200,7 +200,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         Dictionary<string, string> d=new Dictionary<string, string>();
         d.Add("uid", Singleton<ApplicationData>.Instance.UID);
         // Sends the id from the last opened packet; before any open it is still 0.
-        d.Add("double_id", doub.ToString());
+        d.Add("double_id", doubleId.ToString());
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/double_level_red_packet", d, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)

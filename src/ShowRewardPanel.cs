@@ -44,7 +44,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         star1.DOScale(Vector3.one, 1).SetLoops(-1, LoopType.Yoyo);
         star2.DOScale(Vector3.one, 1).SetLoops(-1, LoopType.Yoyo);
         closeBtn.onClick.AddListener(OnClickClose);
-        showCloseBtn.onClick.AddListener(OnClsoeShow);
+        showCloseBtn.onClick.AddListener(OnCloseShow);
         btn.onClick.AddListener(OnClickBtn);
     }
 
@@ -98,14 +98,14 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
                         default:
                             break;
                     }
-                    // The name holds tmp_id, which OnVauleChange parses back and the selection
+                    // The name holds tmp_id, which OnValueChange parses back and the selection
                     // lookup finds.
                     obj.name = tmpid.ToString();
                     Toggle tog = obj.GetComponent<Toggle>();
                     tog.group = group;
                     tog.onValueChanged.AddListener(delegate (bool isOn)
                     {
-                        OnVauleChange(tog, isOn);
+                        OnValueChange(tog, isOn);
                     });
                     Singleton<ImageLoader>.Instance.LoadImage((string)json[i]["bg"], obj.transform.GetChild(1).GetComponent<Image>(), false);
                     for (int j = 0; j < json[i]["child"].Count; j++)
@@ -138,7 +138,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
     /// </summary>
     /// <param name="tog"></param>
     /// <param name="ison"></param>
-    void OnVauleChange(Toggle tog, bool ison)
+    void OnValueChange(Toggle tog, bool ison)
     {
         // Only the toggle turned on sends its selection; the one the group turns off does not.
         if (!ison) return;
@@ -269,7 +269,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         // Other panels listen for RefreshUI to update after this one closes.
         Singleton<EventManager>.Instance.Send("RefreshUI");
     }
-    void OnClsoeShow()
+    void OnCloseShow()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         showTrans.SetActive(false);

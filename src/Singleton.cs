@@ -7,20 +7,20 @@ using DG.Tweening;
 /// </summary>
 public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 {
-    protected static T instacne;
+    protected static T instance;
 
     public static T Instance
     {
         get
         {
-            if (instacne == null)
+            if (instance == null)
             {
                 GameObject obj = GameObject.Find("Singleton");
-                instacne = obj.AddComponent<T>();
+                instance = obj.AddComponent<T>();
                 DontDestroyOnLoad(obj);
             }
 
-            return instacne;
+            return instance;
         }
     }
 

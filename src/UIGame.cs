@@ -32,7 +32,7 @@ public class UIGame : MonoSingleton<UIGame>
     private Button reStartBtn;
 
     private GameObject returnHomePanel;
-    private Button retunHoneBtn;
+    private Button returnHomeBtn;
 
     private Button videoRemindBtn;
     private Button coinRemindBtn;
@@ -68,7 +68,7 @@ public class UIGame : MonoSingleton<UIGame>
     private int player;
 
     private Transform monsterTrans;
-    private Image tailIamge;
+    private Image tailImage;
     private RectTransform tailTrans;
     private Image monsterImage;
 
@@ -92,7 +92,7 @@ public class UIGame : MonoSingleton<UIGame>
     public Tween tween;
 	/// <summary>
 	/// The singleton's fields are already filled by Init before Start, which relies on
-	/// monsterImage, tailIamge and tailTrans being set.
+	/// monsterImage, tailImage and tailTrans being set.
 	/// </summary>
 	void Start()
     {
@@ -101,8 +101,8 @@ public class UIGame : MonoSingleton<UIGame>
         timeText = transform.Find("top/time").GetComponent<Text>();
 
         monsterImage.sprite = monsterList[mid];
-        tailIamge.sprite = tailLiat[mid];
-        tailIamge.SetNativeSize();
+        tailImage.sprite = tailLiat[mid];
+        tailImage.SetNativeSize();
         tailTrans.DOKill();
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
     }
@@ -119,9 +119,9 @@ public class UIGame : MonoSingleton<UIGame>
 
 	private void OnRefreshPlayer(params object[] param)
 	{
-		monsterImage.sprite = monsterList[Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT];
-		tailIamge.sprite = tailLiat[Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT];
-		tailIamge.SetNativeSize();
+		monsterImage.sprite = monsterList[Singleton<ApplicationData>.Instance.SELECT_MONSTERINT];
+		tailImage.sprite = tailLiat[Singleton<ApplicationData>.Instance.SELECT_MONSTERINT];
+		tailImage.SetNativeSize();
 		levelInfo = LevelConfig.levelDic[level];
 		selectedItemList.Clear();
 		tipsLoad.Clear();
@@ -129,7 +129,7 @@ public class UIGame : MonoSingleton<UIGame>
 
 		foreach (var item in itemList)
 		{
-			item.Init(Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT, false);
+			item.Init(Singleton<ApplicationData>.Instance.SELECT_MONSTERINT, false);
 		}
 		// The start cell is marked as the player and becomes the first entry of selectedItemList,
 		// so the path count used for winning includes it.
@@ -141,7 +141,7 @@ public class UIGame : MonoSingleton<UIGame>
 		if (monsterTrans.childCount == 1)
 		{
 			Destroy(monsterTrans.GetChild(0).gameObject);
-			monster = Instantiate(monsterAniList[Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT], monsterTrans);
+			monster = Instantiate(monsterAniList[Singleton<ApplicationData>.Instance.SELECT_MONSTERINT], monsterTrans);
 			monster.transform.localScale = new Vector3(96f, 102f, 1f);
 			monster.transform.localPosition = new Vector3(0f, 0f, -1f);
 		}
@@ -182,7 +182,7 @@ public class UIGame : MonoSingleton<UIGame>
         winBackBtn = transform.Find("win/next/return").GetComponent<Button>();
         winBackBtn.onClick.AddListener(OnClickHome);
         monsterImage = transform.Find("middle/Image").GetComponent<Image>();
-        tailIamge = transform.Find("middle/tail").GetComponent<Image>();
+        tailImage = transform.Find("middle/tail").GetComponent<Image>();
         tailTrans = transform.Find("middle/tail").GetComponent<RectTransform>();
         handTrans = transform.Find("middle/hand").GetComponent<RectTransform>();
 
@@ -199,8 +199,8 @@ public class UIGame : MonoSingleton<UIGame>
         reStartBtn.onClick.AddListener(OnClickReStart);
 
         returnHomePanel = transform.Find("returnhome").gameObject;
-        retunHoneBtn = transform.Find("returnhome/return").GetComponent<Button>();
-        retunHoneBtn.onClick.AddListener(OnClickHome);
+        returnHomeBtn = transform.Find("returnhome/return").GetComponent<Button>();
+        returnHomeBtn.onClick.AddListener(OnClickHome);
         returnHomePanel.SetActive(false);
         addEnergyBtn = transform.Find("top/power/addBtn").GetComponent<Button>();
         light1 = transform.Find("win/light");
@@ -256,18 +256,18 @@ public class UIGame : MonoSingleton<UIGame>
             int y = (int)Mathf.Floor(index / MAX_SIZE);
             int x = index % MAX_SIZE;
             UIItem item= child.GetComponent<UIItem>();
-            item.Init(Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT, false);
+            item.Init(Singleton<ApplicationData>.Instance.SELECT_MONSTERINT, false);
             item.row = y;
             item.col = x;
             item.isPlayer = false;
             itemList.Add(item);
-            LongPressOrClickEventtrigger longpree = child.GetComponent<LongPressOrClickEventtrigger>();
-            longpree.onClickDown.AddListener(() =>
+            LongPressOrClickEventtrigger longPress = child.GetComponent<LongPressOrClickEventtrigger>();
+            longPress.onClickDown.AddListener(() =>
             {
                 onClickItemDown(item);
             });
 
-            longpree.onEnter.AddListener(() =>
+            longPress.onEnter.AddListener(() =>
             {
                 onClickItemEnter(item);
             });
@@ -326,7 +326,7 @@ public class UIGame : MonoSingleton<UIGame>
         if (monsterTrans.childCount == 1)
         {
             Destroy(monsterTrans.GetChild(0).gameObject);
-            monster = Instantiate(monsterAniList[Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT], monsterTrans);
+            monster = Instantiate(monsterAniList[Singleton<ApplicationData>.Instance.SELECT_MONSTERINT], monsterTrans);
             monster.transform.localScale = new Vector3(96f, 102f, 1f);
             monster.transform.localPosition = new Vector3(0f, 0f, -1f);
         }
@@ -414,7 +414,7 @@ public class UIGame : MonoSingleton<UIGame>
         });
         Singleton<EventManager>.Instance.Send("RefreshUI");
         // level has already been advanced by ShowWin, so this loads the next level.
-        Init(level, Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT);
+        Init(level, Singleton<ApplicationData>.Instance.SELECT_MONSTERINT);
     }
 
     //重新开始
@@ -455,7 +455,7 @@ public class UIGame : MonoSingleton<UIGame>
         });
         Singleton<EventManager>.Instance.Send("RefreshUI");
         losePanel.SetActive(false);
-        Init(level, Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT);
+        Init(level, Singleton<ApplicationData>.Instance.SELECT_MONSTERINT);
 
     }
 
@@ -489,7 +489,7 @@ public class UIGame : MonoSingleton<UIGame>
         });
 
         losePanel.SetActive(false);
-        Init(level, Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT);
+        Init(level, Singleton<ApplicationData>.Instance.SELECT_MONSTERINT);
     }
 
     //延长时间
@@ -549,7 +549,7 @@ public class UIGame : MonoSingleton<UIGame>
             {
                 // A rewind still running stops first, so two never shorten the path together.
                 StopAllCoroutines();
-                StartCoroutine(retrunPointPos(int.Parse(item.name)));
+                StartCoroutine(returnPointPos(int.Parse(item.name)));
                 monsterTrans.DORotate(Vector3.zero, 0);
                 // Rewinding to the start cell also puts the tail back above the start, facing up.
                 if (item.name == tipsLoad[0].ToString())
@@ -565,7 +565,7 @@ public class UIGame : MonoSingleton<UIGame>
     }
 
     //玩家返回
-    IEnumerator retrunPointPos(int index)
+    IEnumerator returnPointPos(int index)
     {
         int count = tipsLoad.Count;
         // tipsReduce shortens tipsLoad while this loop runs. After a rewind the count equals i+1,
@@ -907,7 +907,7 @@ public class UIGame : MonoSingleton<UIGame>
     private void Tip()
     {
         StopAllCoroutines();
-        StartCoroutine(retrunPointPos(tipsLoad[0]));
+        StartCoroutine(returnPointPos(tipsLoad[0]));
         monsterTrans.DORotate(Vector3.zero, 0);
         tailTrans.DOKill();
         tailTrans.DORotate(Vector3.zero, 0);

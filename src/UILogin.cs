@@ -47,7 +47,7 @@ public class UILogin : MonoSingleton<UILogin>
         voiceBtn.onClick.AddListener(OnClickVoice);
 
         getBtn = transform.Find("bottom/get").GetComponent<Button>();
-        getBtn.onClick.AddListener(OnClickget);
+        getBtn.onClick.AddListener(OnClickGet);
         rewardBtn = transform.Find("bottom/reward").GetComponent<Button>();
         rewardBtn.onClick.AddListener(OnClickReward);
         rankBtn = transform.Find("bottom/rank").GetComponent<Button>();
@@ -104,12 +104,12 @@ public class UILogin : MonoSingleton<UILogin>
                         ApplicationData.Instance.ENERGY = (int)jsonData1["map_info"]["muscle"];
                         ApplicationData.Instance.COIN = (int)jsonData1["map_info"]["gold"];
                         ApplicationData.Instance.CURRENT_LEVEL = (int)jsonData1["map_info"]["curr_level"];
-                        ApplicationData.Instance.SELECT_MAONSTERINT = (int)jsonData1["map_info"]["master_id"];
+                        ApplicationData.Instance.SELECT_MONSTERINT = (int)jsonData1["map_info"]["master_id"];
                         ApplicationData.Instance.maxCount = (int)jsonData1["count_map"];
 
-                        // SELECT_MAONSTERINT indexes monsterSpriteList, monsterList and
+                        // SELECT_MONSTERINT indexes monsterSpriteList, monsterList and
                         // monsterTailSpriteList, so it must be valid for all three arrays.
-                        monsterImg.sprite = monsterSpriteList[ApplicationData.Instance.SELECT_MAONSTERINT];
+                        monsterImg.sprite = monsterSpriteList[ApplicationData.Instance.SELECT_MONSTERINT];
 
                         // Child 2 is treated as the current monster instance. With two or fewer
                         // children no instance is created and monster keeps whatever it already
@@ -117,12 +117,12 @@ public class UILogin : MonoSingleton<UILogin>
                         if (monsterTrans.childCount > 2)
                         {
                             Destroy(monsterTrans.GetChild(2).gameObject);
-                            monster = Instantiate(monsterList[ApplicationData.Instance.SELECT_MAONSTERINT], monsterTrans);
+                            monster = Instantiate(monsterList[ApplicationData.Instance.SELECT_MONSTERINT], monsterTrans);
                             monster.transform.localScale = new Vector3(144, 153, 1);
                             // The z of -1 here is reset to 0 by the panel-opening handlers below.
                             monster.transform.localPosition = new Vector3(0, 0, -1);
                         }
-                        tailImage.sprite = monsterTailSpriteList[ApplicationData.Instance.SELECT_MAONSTERINT];
+                        tailImage.sprite = monsterTailSpriteList[ApplicationData.Instance.SELECT_MONSTERINT];
                         tailImage.SetNativeSize();
 
                         energyText.text = "体力 x " + ApplicationData.Instance.ENERGY.ToString();
@@ -158,15 +158,15 @@ public class UILogin : MonoSingleton<UILogin>
     }
 
     void OnRefreshPlayer(params object[] param) {
-        monsterImg.sprite = monsterSpriteList[ApplicationData.Instance.SELECT_MAONSTERINT];
+        monsterImg.sprite = monsterSpriteList[ApplicationData.Instance.SELECT_MONSTERINT];
         if (monsterTrans.childCount>2)
         {
             Destroy(monsterTrans.GetChild(2).gameObject);
-            monster = Instantiate(monsterList[ApplicationData.Instance.SELECT_MAONSTERINT], monsterTrans);
+            monster = Instantiate(monsterList[ApplicationData.Instance.SELECT_MONSTERINT], monsterTrans);
             monster.transform.localScale = new Vector3(144, 153, 1);
             monster.transform.localPosition = new Vector3(0, 0, -1);
         }
-        tailImage.sprite = monsterTailSpriteList[ApplicationData.Instance.SELECT_MAONSTERINT];
+        tailImage.sprite = monsterTailSpriteList[ApplicationData.Instance.SELECT_MONSTERINT];
         tailImage.SetNativeSize();
     }
 
@@ -200,7 +200,7 @@ public class UILogin : MonoSingleton<UILogin>
             gamePanelObj.SetActive(true);
             // Becoming the last sibling draws the panel above the others under the same parent.
             gamePanelObj.transform.SetAsLastSibling();
-            UIGame.Instance.Init(1, ApplicationData.Instance.SELECT_MAONSTERINT, -1);
+            UIGame.Instance.Init(1, ApplicationData.Instance.SELECT_MONSTERINT, -1);
             UIGame.Instance.OnGuide();
             ApplicationData.Instance.isFirstLogin = 1;
         }
@@ -257,7 +257,7 @@ public class UILogin : MonoSingleton<UILogin>
     }
     void OnClickVoice() {
         // The icon is picked after the toggle: index 0 while audio plays, index 1 otherwise.
-        AudioManager.Instance.OpenVioce();
+        AudioManager.Instance.OpenVoice();
         if (AudioManager.Instance.isPlay)
         {
             voiceImage.sprite = voiceiconList[0];
@@ -299,7 +299,7 @@ public class UILogin : MonoSingleton<UILogin>
         AddPowerPanel.Instance.Init(0);
     }
    
-    void OnClickget()
+    void OnClickGet()
     {
         AudioManager.Instance.PlayEffectAudio("click");
         monster.transform.localPosition = Vector3.zero;

@@ -16,17 +16,17 @@ public class shopPanel : MonoSingleton<shopPanel>
     private int current_selected;
     private int unlock_selected;
     private int postid;
-    private Button lockBtn;
+    private Button unlockBtn;
     private Button getCoinBtn;
     private int type = 0;
     /// <summary>
     /// Ids the player has unlocked.
     /// </summary>
-    private List<int> monsterLlist=new List<int>{};
+    private List<int> unlockedList=new List<int>{};
     /// <summary>
-    /// Despite the name this is a list of prices indexed by id, filled from the "all" array.
+    /// Prices indexed by id, filled from the "all" array.
     /// </summary>
-    private List<int> monsterDic=new List<int>{};
+    private List<int> priceList=new List<int>{};
     
     private void Awake()
     {
@@ -35,9 +35,9 @@ public class shopPanel : MonoSingleton<shopPanel>
         closeBtn.onClick.AddListener(OnCloseClick);
         coinText = transform.Find("coin/count").GetComponent<Text>();
         coinText.text = Singleton<ApplicationData>.Instance.COIN.ToString();
-        lockBtn = transform.Find("unLcokBtn").GetComponent<Button>();
+        unlockBtn = transform.Find("unLcokBtn").GetComponent<Button>();
         getCoinBtn = transform.Find("getCoinBtn").GetComponent<Button>();
-        lockBtn.onClick.AddListener (OnClickLock);
+        unlockBtn.onClick.AddListener (OnClickUnlock);
         getCoinBtn.onClick.AddListener (OnClickGetCoin);
         // Assumes at least 12 children; fewer throws on GetChild. Each icon gets an endless 30
         // degree yoyo rock.
@@ -48,7 +48,7 @@ public class shopPanel : MonoSingleton<shopPanel>
             {
                 // The captured toggle is declared inside the loop, so each listener gets its own
                 // toggle.
-                this.OnVauleChange(toggle, isOn);
+                this.OnValueChange(toggle, isOn);
                  
             });
             monsterTrans.GetChild(i).GetChild(1).GetChild(0).DOLocalRotate(new Vector3(0, 0, 30), 1f).SetLoops(-1, LoopType.Yoyo);
@@ -70,7 +70,7 @@ public class shopPanel : MonoSingleton<shopPanel>
         Singleton<EventManager>.Instance.UnRegister("RefreshUI", OnRefreshUI);
     }
 
-    private void OnVauleChange(Toggle tog, bool ison)
+    private void OnValueChange(Toggle tog, bool ison)
     {
         unlock_selected = int.Parse(tog.gameObject.name);
         
@@ -80,11 +80,11 @@ public class shopPanel : MonoSingleton<shopPanel>
     { 
         // Cleared before the request. Until the response arrives, unlock checks see empty lists
         // and can index past the end of the prices list.
-        monsterDic.Clear();
-        monsterLlist.Clear();
+        priceList.Clear();
+        unlockedList.Clear();
         Dictionary<string, string> d3=new Dictionary<string, string>();
         d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT.ToString());
+        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", d3, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
@@ -92,28 +92,28 @@ public class shopPanel : MonoSingleton<shopPanel>
                 JSONNode data = JSON.Parse(responseText)["data"];
                 for (int i = 0; i < data["ids"].Count; i++)
                 {
-                    monsterLlist.Add((int)data["ids"][i]);
+                    unlockedList.Add((int)data["ids"][i]);
                 }
                 for (int i = 0; i < data["all"].Count; i++)
                 {
-                    monsterDic.Add((int)data["all"][i]["gold"]);
+                    priceList.Add((int)data["all"][i]["gold"]);
                 }
-                print(monsterDic.Count);
-                Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT = (int) data["select_id"];
+                print(priceList.Count);
+                Singleton<ApplicationData>.Instance.SELECT_MONSTERINT = (int) data["select_id"];
 
-                for (int i = 0; i < monsterDic.Count; i++)
+                for (int i = 0; i < priceList.Count; i++)
                 {
                     // The price label for child i is taken from the i-th entry of "all", so server
                     // order must match child order.
-                    monsterTrans.GetChild(i).GetChild(2).GetChild(1).GetComponent<Text>().text = monsterDic[i].ToString();
+                    monsterTrans.GetChild(i).GetChild(2).GetChild(1).GetComponent<Text>().text = priceList[i].ToString();
                 }
-                for (int i = 0; i < monsterLlist.Count; i++)
+                for (int i = 0; i < unlockedList.Count; i++)
                 {
                     // Unlocked items hide the price and the selected mark, and show the owned
                     // mark.
-                    monsterTrans.GetChild(monsterLlist[i]).GetChild(2).gameObject.SetActive(false);
-                    monsterTrans.GetChild(monsterLlist[i]).GetChild(3).gameObject.SetActive(false);
-                    monsterTrans.GetChild(monsterLlist[i]).GetChild(4).gameObject.SetActive(true);
+                    monsterTrans.GetChild(unlockedList[i]).GetChild(2).gameObject.SetActive(false);
+                    monsterTrans.GetChild(unlockedList[i]).GetChild(3).gameObject.SetActive(false);
+                    monsterTrans.GetChild(unlockedList[i]).GetChild(4).gameObject.SetActive(true);
                 }
                 current_selected = (int) data["select_id"];
                 postid = current_selected;
@@ -150,14 +150,14 @@ public class shopPanel : MonoSingleton<shopPanel>
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
        obj.GetComponent<Toggle>().isOn = true;
 
-        if (monsterLlist.Contains(current_selected))
+        if (unlockedList.Contains(current_selected))
         {
             monsterTrans.GetChild(current_selected).GetChild(4).gameObject.SetActive(true);
         }
 
         monsterTrans.GetChild(current_selected).GetChild(3).gameObject.SetActive(false);
         current_selected = int.Parse(obj.name);
-        if (monsterLlist.Contains(current_selected))
+        if (unlockedList.Contains(current_selected))
         {
             monsterTrans.GetChild(current_selected).GetChild(4).gameObject.SetActive(false);
             monsterTrans.GetChild(current_selected).GetChild(3).gameObject.SetActive(true);
@@ -174,11 +174,11 @@ public class shopPanel : MonoSingleton<shopPanel>
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         // Saves the last unlocked choice as the selection; the request both fetches the list and
         // sends this select id.
-        Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT = postid;
+        Singleton<ApplicationData>.Instance.SELECT_MONSTERINT = postid;
         
         Dictionary<string, string> d3=new Dictionary<string, string>();
         d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MAONSTERINT.ToString());
+        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
         APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", d3, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
@@ -198,22 +198,22 @@ public class shopPanel : MonoSingleton<shopPanel>
         });
     }
 
-    private void OnClickLock()
+    private void OnClickUnlock()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         // Before the prices have arrived there is nothing to unlock.
-        if (unlock_selected >= monsterDic.Count) return;
+        if (unlock_selected >= priceList.Count) return;
         // Price check first. Example: 80 coins against a price of 100 gives -20, so it refuses.
-        if (Singleton<ApplicationData>.Instance.COIN - monsterDic[unlock_selected] < 0)
+        if (Singleton<ApplicationData>.Instance.COIN - priceList[unlock_selected] < 0)
         {
             MonoSingleton<DialogPanel>.Instance.showDialog("金币不够啦！");
             
             return;
         }
 
-        for (int i = 0; i < monsterLlist.Count; i++)
+        for (int i = 0; i < unlockedList.Count; i++)
         {
-            if (unlock_selected == monsterLlist[i])
+            if (unlock_selected == unlockedList[i])
             {
                 MonoSingleton<DialogPanel>.Instance.showDialog("已经解锁啦！");
                 return;
@@ -232,15 +232,15 @@ public class shopPanel : MonoSingleton<shopPanel>
                 monsterTrans.GetChild(master_id).GetChild(2).gameObject.SetActive(false);
                 monsterTrans.GetChild(master_id).GetChild(3).gameObject.SetActive(true);
                 monsterTrans.GetChild(master_id).GetChild(4).gameObject.SetActive(false);
-                monsterLlist.Add(master_id);
+                unlockedList.Add(master_id);
                 postid = master_id;
                 // Coins drop locally on success, then set_dec reports the same amount. A failed
                 // report is only logged and the local total stays lowered.
-                Singleton<ApplicationData>.Instance.COIN -= monsterDic[master_id];
+                Singleton<ApplicationData>.Instance.COIN -= priceList[master_id];
                 Dictionary<string, string> data=new Dictionary<string, string>();
                 data.Add("uid", Singleton<ApplicationData>.Instance.UID);
                 data.Add("type", "gold");
-                data.Add("num", monsterDic[master_id].ToString());
+                data.Add("num", priceList[master_id].ToString());
                 APIRequest.Create("").Send(BestHTTP.HTTPMethods.Post, "game/set_dec", data, (apiRequest1, isSuccess1, responseText1) =>
                 {
                     if (!isSuccess1)

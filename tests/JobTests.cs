@@ -169,7 +169,7 @@ public class JobTests
         Assert.Contains("已经解锁啦！", s.Run("click " + shop + "monsters/1", "click " + shop + "unLcokBtn", "wait 0.1", "show Canvas/DialogPanel"));
         s.Run("click " + shop + "back", "wait 0.2");
         Assert.Equal(1, s.Figure("master_id"));
-        Assert.Equal(1, ApplicationData.Instance.SELECT_MAONSTERINT);
+        Assert.Equal(1, ApplicationData.Instance.SELECT_MONSTERINT);
     }
 
     [Fact]
