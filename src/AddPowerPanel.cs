@@ -98,13 +98,13 @@ public class AddPowerPanel : MonoSingleton<AddPowerPanel>
         }, null);
 
 
-        Dictionary<string, string> parm3 = new Dictionary<string, string>();
-        parm3.Add("uid", ApplicationData.Instance.UID);
-        parm3.Add("type", type.ToString());
+        Dictionary<string, string> reportParam = new Dictionary<string, string>();
+        reportParam.Add("uid", ApplicationData.Instance.UID);
+        reportParam.Add("type", type.ToString());
 
-        APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", parm3, delegate (APIRequest apiRequest3, bool isSuccess3, string responseText3)
+        APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", reportParam, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
         {
-            if (isSuccess3)
+            if (isSuccess)
             {
 
             }
@@ -117,9 +117,9 @@ public class AddPowerPanel : MonoSingleton<AddPowerPanel>
 
         Singleton<MainManager>.Instance.pause = false;
 
-        Dictionary<string, string> parm2 = new Dictionary<string, string>();
-        parm2.Add("uid", ApplicationData.Instance.UID);
-        APIRequest.Create("").Send(HTTPMethods.Get, "game/add_muscle", parm2, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+        Dictionary<string, string> muscleParam = new Dictionary<string, string>();
+        muscleParam.Add("uid", ApplicationData.Instance.UID);
+        APIRequest.Create("").Send(HTTPMethods.Get, "game/add_muscle", muscleParam, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
         {
             if (isSuccess)
             {

@@ -46,11 +46,11 @@ public class GetPanel : MonoSingleton<GetPanel>
 	/// </summary>
 	void OnCloseCall()
 	{
-		Dictionary<string, string> parm3 = new Dictionary<string, string>();
-		parm3.Add("uid", ApplicationData.Instance.UID);
+		Dictionary<string, string> videoParam = new Dictionary<string, string>();
+		videoParam.Add("uid", ApplicationData.Instance.UID);
 		// video/in gets type 2 here, where AddPowerPanel sends 1.
-		parm3.Add("type", "2");
-		APIRequest.Create("").Send(HTTPMethods.Get, "video/in", parm3, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
+		videoParam.Add("type", "2");
+		APIRequest.Create("").Send(HTTPMethods.Get, "video/in", videoParam, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
 		{
 			if (isSuccess)
 			{
@@ -63,13 +63,13 @@ public class GetPanel : MonoSingleton<GetPanel>
 		}, null);
 
 
-		Dictionary<string, string> parm4 = new Dictionary<string, string>();
-		parm4.Add("uid", ApplicationData.Instance.UID);
-		parm4.Add("type", this.type.ToString());
+		Dictionary<string, string> reportParam = new Dictionary<string, string>();
+		reportParam.Add("uid", ApplicationData.Instance.UID);
+		reportParam.Add("type", this.type.ToString());
 
-		APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", parm4, delegate (APIRequest apiRequest3, bool isSuccess3, string responseText3)
+		APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", reportParam, delegate (APIRequest apiRequest, bool isSuccess, string responseText)
 		{
-			if (isSuccess3)
+			if (isSuccess)
 			{
 
 			}

@@ -223,11 +223,11 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             // MAX_SIZE columns per row, so cell index 8 gives row 1, col 2.
             int row = (int)Mathf.Floor(count / MAX_SIZE);
             int col = count % MAX_SIZE;
-            LoadItem item1 = trans.GetComponent<LoadItem>();
-            item1.Init();
-            item1.row = row;
-            item1.col = col;
-            itemList.Add(item1);
+            LoadItem loadItem = trans.GetComponent<LoadItem>();
+            loadItem.Init();
+            loadItem.row = row;
+            loadItem.col = col;
+            itemList.Add(loadItem);
             count++;
         }
 

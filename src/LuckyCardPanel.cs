@@ -206,11 +206,11 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
     /// </summary>
     private void OnCloseCall(GameObject obj)
     {
-        Dictionary<string, string> postParams1 = new Dictionary<string, string>();
-        postParams1.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        Dictionary<string, string> videoParams = new Dictionary<string, string>();
+        videoParams.Add("uid", Singleton<ApplicationData>.Instance.UID);
         // Sent as type 3 with the video-in report.
-        postParams1.Add("type", "3");
-        APIRequest.Create("").Send(HTTPMethods.Get, "video/in", postParams1, (apiRequest, isSuccess, responseText) =>
+        videoParams.Add("type", "3");
+        APIRequest.Create("").Send(HTTPMethods.Get, "video/in", videoParams, (apiRequest, isSuccess, responseText) =>
         {
             if (!isSuccess)
             {
@@ -218,11 +218,11 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             }
         });
 
-        Dictionary<string, string> postParams2 = new Dictionary<string, string>();
-        postParams2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        // type is never assigned in the shown code, so this sends the field's default of 0.
-        postParams2.Add("type", type.ToString());
-        APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", postParams2, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> reportParams = new Dictionary<string, string>();
+        reportParams.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        // type is never assigned, so this sends the field's default of 0.
+        reportParams.Add("type", type.ToString());
+        APIRequest.Create("").Send(HTTPMethods.Get, "adve/reported", reportParams, (apiRequest, isSuccess, responseText) =>
         {
             if (!isSuccess)
             {
@@ -230,10 +230,10 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             }
         });
 
-        Dictionary<string, string> postParams3 = new Dictionary<string, string>();
-        postParams3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        // This request is sent with postParams1, which carries both uid and type.
-        APIRequest.Create("").Send(HTTPMethods.Get, "tuixy/go", postParams1, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> prizeParams = new Dictionary<string, string>();
+        prizeParams.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        // This request is sent with videoParams, which carries both uid and type.
+        APIRequest.Create("").Send(HTTPMethods.Get, "tuixy/go", videoParams, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {

@@ -17,9 +17,9 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
     private GameObject unopenObj;
     private GameObject passObj;
     private Button openBtn;
-    private Button btn1;
-    private Button btn2;
-    private Button btn3;
+    private Button doubleBtn;
+    private Button energyBtn;
+    private Button passBtn;
     private Text addText;
     private Text infoText;
     private Text levelText;
@@ -46,8 +46,8 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         timeText = transform.Find("close/Text").GetComponent<Text>();
 
         passObj = transform.Find("pass").gameObject;
-        btn3 = transform.Find("pass/Button").GetComponent<Button>();
-        btn3.onClick.AddListener(OnClickBtn3);
+        passBtn = transform.Find("pass/Button").GetComponent<Button>();
+        passBtn.onClick.AddListener(OnClickPass);
         lightTrans = transform.Find("pass/light");
         
         flowerTrans = transform.Find("pass/flower");
@@ -58,10 +58,10 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         openObj = transform.Find("open").gameObject;
         addText = transform.Find("open/add").GetComponent<Text>();
         infoText = transform.Find("open/info").GetComponent<Text>();
-        btn1 = transform.Find("open/btn1").GetComponent<Button>();
-        btn1.onClick.AddListener(OnClickBtn1);
-        btn2 = transform.Find("open/btn2").GetComponent<Button>();
-        btn2.onClick.AddListener(OnClickBtn2);
+        doubleBtn = transform.Find("open/btn1").GetComponent<Button>();
+        doubleBtn.onClick.AddListener(OnClickDouble);
+        energyBtn = transform.Find("open/btn2").GetComponent<Button>();
+        energyBtn.onClick.AddListener(OnClickEnergy);
         
         
     }
@@ -107,8 +107,8 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
             unopenObj.SetActive(true);
             openObj.SetActive(false);
             passObj.SetActive(false);
-            btn1.gameObject.SetActive(true);
-            btn2.gameObject.SetActive(false);
+            doubleBtn.gameObject.SetActive(true);
+            energyBtn.gameObject.SetActive(false);
         }
         // Started by name, so renaming showFlower without updating this string silently stops the
         // animation.
@@ -181,15 +181,15 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
     /// Doubling adds the stored gold a second time, so the shown amount is gold*2. Example: gold 50
     /// shows 100 in total.
     /// </summary>
-    private void OnClickBtn1()
+    private void OnClickDouble()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         Dictionary<string, string> data=new Dictionary<string, string>();
         data.Add("uid", Singleton<ApplicationData>.Instance.UID);
         data.Add("type", "红包-获取双倍金币");
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", data, (apiRequest0, isSuccess0, responseText0) =>
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "video/in", data, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess0)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
                 return;
@@ -209,8 +209,8 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
                 Singleton<ApplicationData>.Instance.COIN += gold;
                 addText.text = (gold*2).ToString() + "<size=36>金币</size>";
                 infoText.text = "当前余额： " + Singleton<ApplicationData>.Instance.COIN.ToString()+ "金币";
-                btn1.gameObject.SetActive(false);
-                btn2.gameObject.SetActive(true);
+                doubleBtn.gameObject.SetActive(false);
+                energyBtn.gameObject.SetActive(true);
                 
             }
             else
@@ -224,7 +224,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         MonoSingleton<DialogPanel>.Instance.showDialog("奖励已领取！");
     }
 
-    private void OnClickBtn2()
+    private void OnClickEnergy()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         Dictionary<string, string> data=new Dictionary<string, string>();
@@ -283,13 +283,13 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         });
         
         
-        Dictionary<string, string> d3=new Dictionary<string, string>();
-        d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        Dictionary<string, string> reportParam=new Dictionary<string, string>();
+        reportParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
         // type is never changed in this class, so it always sends "0".
-        d3.Add("type", type.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", d3, (apiRequest3, isSuccess3, responseText3) =>
+        reportParam.Add("type", type.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", reportParam, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess3)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
                 return;
@@ -301,11 +301,11 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
         
         
         
-        Dictionary<string, string> d2=new Dictionary<string, string>();
-        d2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d2.Add("level", level.ToString());
-        d2.Add("muscle", "0");
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/next_level_red_packet", d2, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> packetParam=new Dictionary<string, string>();
+        packetParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        packetParam.Add("level", level.ToString());
+        packetParam.Add("muscle", "0");
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/next_level_red_packet", packetParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {
@@ -331,7 +331,7 @@ public class RedBagPanel : MonoSingleton<RedBagPanel>
     /// <summary>
     /// The pass button claims the reward through OnCloseCall.
     /// </summary>
-    private void OnClickBtn3()
+    private void OnClickPass()
     {
         Singleton<AudioManager>.Instance.PlayEffectAudio("click");
         OnCloseCall();

@@ -147,9 +147,9 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("uid", ApplicationData.Instance.UID);
         dic.Add("type", id.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/select", dic, (apiRequest1, isSuccess1, responseText1) =>
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "tuixy/select", dic, (apiRequest, isSuccess, responseText) =>
         {
-            if (isSuccess1)
+            if (isSuccess)
             {
                 // The selection is stored only after the server accepts it.
                 ApplicationData.Instance.SELECT_REWARDINT = id;
@@ -221,22 +221,22 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
                 Debug.LogError("APIRquest Error");
             }
         });
-        Dictionary<string, string> dic1 = new Dictionary<string, string>();
-        dic1.Add("uid", ApplicationData.Instance.UID);
-        dic1.Add("type", type.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", dic1, (apiRequest3, isSuccess3, responseText3) =>
+        Dictionary<string, string> reportDic = new Dictionary<string, string>();
+        reportDic.Add("uid", ApplicationData.Instance.UID);
+        reportDic.Add("type", type.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", reportDic, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess3)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
             }
         });
 
 
-        Dictionary<string, string> dic2 = new Dictionary<string, string>();
-        dic2.Add("uid", ApplicationData.Instance.UID);
-        dic2.Add("tap", id.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Post, "tuixy/ssubmit", dic2, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> submitDic = new Dictionary<string, string>();
+        submitDic.Add("uid", ApplicationData.Instance.UID);
+        submitDic.Add("tap", id.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Post, "tuixy/ssubmit", submitDic, (apiRequest, isSuccess, responseText) =>
         {
             // No answer at all: nothing to parse. A refusal still carries its message.
             if (responseText == null)

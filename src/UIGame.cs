@@ -86,8 +86,8 @@ public class UIGame : MonoSingleton<UIGame>
     private GameObject levelPanelObj;
     private Button backBtn;
     private GameObject monster;
-    private int type1;
-    private int type2;
+    private int tipType;
+    private int extendTimeType;
     private Transform handTrans;
     public Tween tween;
 	/// <summary>
@@ -465,10 +465,10 @@ public class UIGame : MonoSingleton<UIGame>
    /// </summary>
    private void OnCloseCall()
     {
-        Dictionary<string, string> param1 = new Dictionary<string, string>();
-        param1.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        param1.Add("type", "6");
-        APIRequest.Create().Send(HTTPMethods.Get, "video/in", param1, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> videoParam = new Dictionary<string, string>();
+        videoParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        videoParam.Add("type", "6");
+        APIRequest.Create().Send(HTTPMethods.Get, "video/in", videoParam, (apiRequest, isSuccess, responseText) =>
         {
             if (!isSuccess)
             {
@@ -478,10 +478,10 @@ public class UIGame : MonoSingleton<UIGame>
         });
         Dictionary<string, string> param = new Dictionary<string, string>();
         param.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        param.Add("type", type2.ToString());
-        APIRequest.Create().Send(HTTPMethods.Get, "adve/reported", param, (apiRequest3, isSuccess3, responseText3) =>
+        param.Add("type", extendTimeType.ToString());
+        APIRequest.Create().Send(HTTPMethods.Get, "adve/reported", param, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess3)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
                 return;
@@ -574,27 +574,27 @@ public class UIGame : MonoSingleton<UIGame>
         {
             if (index == tipsLoad[i])
             {
-                int index1 = count - i;
+                int rewindCount = count - i;
                 for (int j = tipsLoad.Count - 1; j > i; j--)
                 {
                     Singleton<AudioManager>.Instance.PlayEffectAudio("play");
-                    yield return new WaitForSeconds(0.1f / index1);
+                    yield return new WaitForSeconds(0.1f / rewindCount);
                     UIItem item = gridTrans.GetChild(tipsLoad[j]).GetComponent<UIItem>();
                     item.SetPlayer(false);
                     selectedItemList.Remove(item);
-                    item.SetBg(false, 0, 0.1f / index1);
-                    monsterTrans.DOLocalMove(item.gameObject.GetComponent<RectTransform>().localPosition, 0.1f / index1);
+                    item.SetBg(false, 0, 0.1f / rewindCount);
+                    monsterTrans.DOLocalMove(item.gameObject.GetComponent<RectTransform>().localPosition, 0.1f / rewindCount);
                     tipsReduce();
                 }
                 if (selectedItem != null)
                 {
                     selectedItem.SetPlayer(false);
                 }
-                UIItem item1 = gridTrans.GetChild(tipsLoad[i]).GetComponent<UIItem>();
-                selectedItem = item1;
+                UIItem target = gridTrans.GetChild(tipsLoad[i]).GetComponent<UIItem>();
+                selectedItem = target;
                 selectedItem.SetPlayer(true);
-                selectedItem.SetBg(false, 0, 0.1f / index1);
-                monsterTrans.DOLocalMove(selectedItem.gameObject.GetComponent<RectTransform>().localPosition, 0.1f / index1);
+                selectedItem.SetBg(false, 0, 0.1f / rewindCount);
+                monsterTrans.DOLocalMove(selectedItem.gameObject.GetComponent<RectTransform>().localPosition, 0.1f / rewindCount);
             }
         }
     }
@@ -988,12 +988,12 @@ public class UIGame : MonoSingleton<UIGame>
     /// The hint is shown only when the video report succeeds. Pause is lifted right away, so the
     /// timer resumes before that response arrives.
     /// </summary>
-    private void OnCloseCall1()
+    private void OnTipCloseCall()
     {
-        Dictionary<string, string> param2 = new Dictionary<string, string>();
-        param2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        param2.Add("type", "7");
-        APIRequest.Create().Send(HTTPMethods.Get, "video/in", param2, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> videoParam = new Dictionary<string, string>();
+        videoParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        videoParam.Add("type", "7");
+        APIRequest.Create().Send(HTTPMethods.Get, "video/in", videoParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {
@@ -1009,10 +1009,10 @@ public class UIGame : MonoSingleton<UIGame>
 
         Dictionary<string, string> param = new Dictionary<string, string>();
         param.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        param.Add("type", type1.ToString());
-        APIRequest.Create().Send(HTTPMethods.Get, "adve/reported", param, (apiRequest3, isSuccess3, responseText3) =>
+        param.Add("type", tipType.ToString());
+        APIRequest.Create().Send(HTTPMethods.Get, "adve/reported", param, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess3)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
                 return;
@@ -1034,7 +1034,7 @@ public class UIGame : MonoSingleton<UIGame>
 		Singleton<AudioManager>.Instance.PlayBgAudio("");
         // Pauses before the request so drags and the timer stop while the video hint is processed.
         Singleton<MainManager>.Instance.pause = true;
-        OnCloseCall1();
+        OnTipCloseCall();
 
     }
     /// <summary>

@@ -82,10 +82,10 @@ public class shopPanel : MonoSingleton<shopPanel>
         // and can index past the end of the prices list.
         priceList.Clear();
         unlockedList.Clear();
-        Dictionary<string, string> d3=new Dictionary<string, string>();
-        d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", d3, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> listParam=new Dictionary<string, string>();
+        listParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        listParam.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", listParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {
@@ -176,10 +176,10 @@ public class shopPanel : MonoSingleton<shopPanel>
         // sends this select id.
         Singleton<ApplicationData>.Instance.SELECT_MONSTERINT = postid;
         
-        Dictionary<string, string> d3=new Dictionary<string, string>();
-        d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", d3, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> listParam=new Dictionary<string, string>();
+        listParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        listParam.Add("select_id",Singleton<ApplicationData>.Instance.SELECT_MONSTERINT.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/get_unlock_master_list", listParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             { 
@@ -222,10 +222,10 @@ public class shopPanel : MonoSingleton<shopPanel>
         }
         
         int master_id = unlock_selected;
-        Dictionary<string, string> d3=new Dictionary<string, string>();
-        d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("master_id",unlock_selected.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/set_unlock", d3, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> unlockParam=new Dictionary<string, string>();
+        unlockParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        unlockParam.Add("master_id",unlock_selected.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/set_unlock", unlockParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {
@@ -279,12 +279,12 @@ public class shopPanel : MonoSingleton<shopPanel>
         });
         
         
-        Dictionary<string, string> d3=new Dictionary<string, string>();
-        d3.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        d3.Add("type", type.ToString());
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", d3, (apiRequest3, isSuccess3, responseText3) =>
+        Dictionary<string, string> reportParam=new Dictionary<string, string>();
+        reportParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        reportParam.Add("type", type.ToString());
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "adve/reported", reportParam, (apiRequest, isSuccess, responseText) =>
         {
-            if (!isSuccess3)
+            if (!isSuccess)
             {
                 Debug.LogError("APIRquest Error");
                 return;
@@ -296,9 +296,9 @@ public class shopPanel : MonoSingleton<shopPanel>
         
         
         
-        Dictionary<string, string> d2=new Dictionary<string, string>();
-        d2.Add("uid", Singleton<ApplicationData>.Instance.UID);
-        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/shop_add_gold", d2, (apiRequest, isSuccess, responseText) =>
+        Dictionary<string, string> goldParam=new Dictionary<string, string>();
+        goldParam.Add("uid", Singleton<ApplicationData>.Instance.UID);
+        APIRequest.Create("").Send(BestHTTP.HTTPMethods.Get, "game/shop_add_gold", goldParam, (apiRequest, isSuccess, responseText) =>
         {
             if (isSuccess)
             {
