@@ -14,15 +14,15 @@ public class LevelConfig
 		JSONNode jsonnode = JSON.Parse(args)["data"];
 		for (int i = 0; i < jsonnode.Count; i++)
 		{
-			if (!(jsonnode[i] == null))
+			if (jsonnode[i] != null)
 			{
 				int num = (int)jsonnode[i]["level"];
-				if (!LevelConfig.levelDic.ContainsKey(num))
+				if (!levelDic.ContainsKey(num))
 				{
-					LevelConfig.levelDic[num] = new LevelInfo();
+					levelDic[num] = new LevelInfo();
 				}
-				LevelInfo levelInfo = LevelConfig.readInfo(jsonnode[i]);
-				LevelConfig.levelDic[num] = levelInfo;
+				LevelInfo levelInfo = readInfo(jsonnode[i]);
+				levelDic[num] = levelInfo;
 			}
 		}
 	}
@@ -40,48 +40,33 @@ public class LevelConfig
 		levelInfo.tipgoldxList = (int)jsonNode["tip_gold_x"];
 		// ToString keeps the JSON quotes, so they are stripped before splitting. Entries are
 		// one-based "h-v", e.g. "3-5" becomes h=2, v=4.
-		string[] array = jsonNode["map_str_turn"].ToString().Replace("\"", "").Split(new char[]
-		{
-			','
-		});
+		string[] array = jsonNode["map_str_turn"].ToString().Replace("\"", "").Split(',');
 		foreach (string text in array)
 		{
-			string[] array3 = text.Split(new char[]
-			{
-				'-'
-			});
+			string[] posPart = text.Split('-');
 			levelInfo.posList.Add(new PosInfo
 			{
-				h = int.Parse(array3[0]) - 1,
-				v = int.Parse(array3[1]) - 1
+				h = int.Parse(posPart[0]) - 1,
+				v = int.Parse(posPart[1]) - 1
 			});
 		}
 		// Only the first path in map_path_turn is read.
-		string[] array4 = jsonNode["map_path_turn"][0].ToString().Replace("\"", "").Split(new char[]
+		string[] pathArray = jsonNode["map_path_turn"][0].ToString().Replace("\"", "").Split(',');
+		foreach (string pathText in pathArray)
 		{
-			','
-		});
-		foreach (string text2 in array4)
-		{
-			string[] array6 = text2.Split(new char[]
-			{
-				'-'
-			});
+			string[] pathPart = pathText.Split('-');
 			levelInfo.pathList.Add(new PosInfo
 			{
-				h = int.Parse(array6[0]) - 1,
-				v = int.Parse(array6[1]) - 1
+				h = int.Parse(pathPart[0]) - 1,
+				v = int.Parse(pathPart[1]) - 1
 			});
 		}
 		// int.Parse throws on a missing or malformed "h-v" value, aborting the whole Load.
-		string[] array7 = ((string)jsonNode["map_start_point"]).Split(new char[]
-		{
-			'-'
-		});
+		string[] startPart = ((string)jsonNode["map_start_point"]).Split('-');
 		levelInfo.player = new PosInfo
 		{
-			h = int.Parse(array7[0]) - 1,
-			v = int.Parse(array7[1]) - 1
+			h = int.Parse(startPart[0]) - 1,
+			v = int.Parse(startPart[1]) - 1
 		};
 		return levelInfo;
 	}
