@@ -221,7 +221,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
         foreach (Transform trans in loadObj.transform)
         {
             // MAX_SIZE columns per row, so cell index 8 gives row 1, col 2.
-            int row = (int)Mathf.Floor(count / MAX_SIZE);
+            int row = count / MAX_SIZE;
             int col = count % MAX_SIZE;
             LoadItem loadItem = trans.GetComponent<LoadItem>();
             loadItem.Init();
@@ -236,7 +236,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
         {
             // Grid cells are 1-based "h-v" pairs laid out 6 per row, so cell "2-3" is child
             // (2-1)*6+3-1 = 8.
-            loadObj.transform.GetChild(((roadInfo.posList[i].h - 1) * 6 + roadInfo.posList[i].v - 1)).gameObject.SetActive(true);
+            loadObj.transform.GetChild(((roadInfo.posList[i].h - 1) * MAX_SIZE + roadInfo.posList[i].v - 1)).gameObject.SetActive(true);
         }
         // Stops one short of the end because each step compares a cell with the next one; the last
         // cell gets no direction.
@@ -247,19 +247,19 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             // leaves the cell untouched.
             if (roadInfo.correctPath[j].h + 1 == roadInfo.correctPath[j + 1].h)
             {
-                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * 6 + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 2);
+                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * MAX_SIZE + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 2);
             }
             else if (roadInfo.correctPath[j].h - 1 == roadInfo.correctPath[j + 1].h)
             {
-                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * 6 + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 1);
+                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * MAX_SIZE + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 1);
             }
             else if (roadInfo.correctPath[j].v + 1 == roadInfo.correctPath[j + 1].v)
             {
-                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * 6 + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 4);
+                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * MAX_SIZE + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 4);
             }
             else if (roadInfo.correctPath[j].v - 1 == roadInfo.correctPath[j + 1].v)
             {
-                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * 6 + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 3);
+                loadObj.transform.GetChild((roadInfo.correctPath[j].h - 1) * MAX_SIZE + roadInfo.correctPath[j].v - 1).GetComponent<LoadItem>().SetBg(true, 3);
             }
         }
     }
@@ -323,7 +323,7 @@ public class LevelPanel : MonoSingleton<LevelPanel>
                 {
                     // Page count rounds up: 45 levels gives 3 pages, 40 gives 2.
                     int max = maxCount % 20 == 0 ? maxCount / 20 : maxCount / 20 + 1;
-                    pagetext.text = "1" + "-" + max;
+                    pagetext.text = "1-" + max;
                     warpContent.ClearWarpItem();
                     warpContent.onInitializeItem = InitLevelItem;
                     warpContent.onValueChange = (Vector2 vt2) => {

@@ -122,7 +122,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
                 }
                 // Turning the stored selection on fires onValueChanged, which sends the select
                 // request. A stored selection that is not listed falls back to the first set.
-                Transform selected = contentTrans.transform.Find(ApplicationData.Instance.SELECT_REWARDINT.ToString());
+                Transform selected = contentTrans.Find(ApplicationData.Instance.SELECT_REWARDINT.ToString());
                 if (selected == null && json.Count > 0) selected = contentTrans.GetChild(0);
                 if (selected != null) selected.GetComponent<Toggle>().isOn = true;
             }

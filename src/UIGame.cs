@@ -125,7 +125,7 @@ public class UIGame : MonoSingleton<UIGame>
 		levelInfo = LevelConfig.levelDic[level];
 		selectedItemList.Clear();
 		tipsLoad.Clear();
-		tipsLoad.Add(levelInfo.player.h * 6 + levelInfo.player.v);
+		tipsLoad.Add(levelInfo.player.h * MAX_SIZE + levelInfo.player.v);
 
 		foreach (var item in itemList)
 		{
@@ -133,10 +133,10 @@ public class UIGame : MonoSingleton<UIGame>
 		}
 		// The start cell is marked as the player and becomes the first entry of selectedItemList,
 		// so the path count used for winning includes it.
-		UIItem playerItem = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).GetComponent<UIItem>();
+		UIItem playerItem = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).GetComponent<UIItem>();
 		playerItem.SetPlayer(true);
-		monsterTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).GetComponent<RectTransform>().localPosition - new Vector3(0, 3f, 0);
-		tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).transform.localPosition + new Vector3(0f, 48f, 0f);
+		monsterTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).GetComponent<RectTransform>().localPosition - new Vector3(0, 3f, 0);
+		tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).transform.localPosition + new Vector3(0f, 48f, 0f);
 		selectedItemList.Add(playerItem);
 		if (monsterTrans.childCount == 1)
 		{
@@ -147,7 +147,7 @@ public class UIGame : MonoSingleton<UIGame>
 		}
 		for (int i = 0; i < levelInfo.posList.Count; i++)
 		{
-			gridTrans.GetChild(levelInfo.posList[i].h * 6 + levelInfo.posList[i].v).gameObject.SetActive(true);
+			gridTrans.GetChild(levelInfo.posList[i].h * MAX_SIZE + levelInfo.posList[i].v).gameObject.SetActive(true);
 		}
 		selectedItem = null;
 	}
@@ -246,14 +246,14 @@ public class UIGame : MonoSingleton<UIGame>
         coinText = transform.Find("top/coin/coin/count").GetComponent<Text>();
         energyText = transform.Find("top/power/power/count").GetComponent<Text>();
         currentLevelText = transform.Find("top/title/Text").GetComponent<Text>();
-        monsterTrans = transform.Find("middle/Image").GetComponent<Transform>();
+        monsterTrans = transform.Find("middle/Image");
 		int index = 0;
         foreach (Transform child in gridTrans)
         {
             // Integer division by MAX_SIZE gives the row, and the remainder gives the column. With
             // MAX_SIZE 6, child 15 becomes row 2, column 3. This must agree with the h*6+v
             // indexing used everywhere else.
-            int y = (int)Mathf.Floor(index / MAX_SIZE);
+            int y = index / MAX_SIZE;
             int x = index % MAX_SIZE;
             UIItem item= child.GetComponent<UIItem>();
             item.Init(Singleton<ApplicationData>.Instance.SELECT_MONSTERINT, false);
@@ -296,7 +296,7 @@ public class UIGame : MonoSingleton<UIGame>
         // tipsLoad always starts with the start cell's grid index. Cells are numbered row-major
         // with 6 columns, so h is the row and v the column. For example, h=2 and v=3 gives 2*6+3 =
         // 15.
-        tipsLoad.Add(LevelConfig.levelDic[lv].player.h * 6 + LevelConfig.levelDic[lv].player.v);
+        tipsLoad.Add(LevelConfig.levelDic[lv].player.h * MAX_SIZE + LevelConfig.levelDic[lv].player.v);
         winPanel.SetActive(false);
         losePanel.SetActive(false);
         returnHomePanel.SetActive(false);
@@ -309,7 +309,7 @@ public class UIGame : MonoSingleton<UIGame>
         monsterTrans.DORotate(Vector3.zero, 0);
         tailTrans.DOKill();
         tailTrans.DORotate(Vector3.zero, 0);
-        tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).transform.localPosition + new Vector3(0f, 48f, 0f);
+        tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).transform.localPosition + new Vector3(0f, 48f, 0f);
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0, 0, 30), 1).SetLoops(-1, LoopType.Yoyo);
         // Each cell is renamed to its own child index. onClickItemDown and onClickItemEnter
         // recover that index with int.Parse(item.name), so the name must stay a plain integer.
@@ -318,8 +318,8 @@ public class UIGame : MonoSingleton<UIGame>
             itemList[i].Init(monsterid, true);
             itemList[i].name = i.ToString();
         }
-        UIItem playerItem = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).GetComponent<UIItem>();      
-        monsterTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).GetComponent<RectTransform>().localPosition;
+        UIItem playerItem = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).GetComponent<UIItem>();      
+        monsterTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).GetComponent<RectTransform>().localPosition;
         // Only when exactly one animated child exists is it swapped for the currently selected
         // monster's animation. Its scale and depth are then reapplied because the new prefab is
         // parented under a UI transform.
@@ -330,7 +330,7 @@ public class UIGame : MonoSingleton<UIGame>
             monster.transform.localScale = new Vector3(96f, 102f, 1f);
             monster.transform.localPosition = new Vector3(0f, 0f, -1f);
         }
-        playerIndex = levelInfo.player.h * 6 + levelInfo.player.v;
+        playerIndex = levelInfo.player.h * MAX_SIZE + levelInfo.player.v;
         playerItem.SetPlayer(true);
         
         selectedItemList.Add(playerItem);
@@ -338,7 +338,7 @@ public class UIGame : MonoSingleton<UIGame>
         // path length against posList.Count, so every cell shown must be reachable.
         for (int i = 0; i < levelInfo.posList.Count; i++)
         {
-            gridTrans.GetChild(levelInfo.posList[i].h * 6 + levelInfo.posList[i].v).gameObject.SetActive(true);
+            gridTrans.GetChild(levelInfo.posList[i].h * MAX_SIZE + levelInfo.posList[i].v).gameObject.SetActive(true);
         }
         selectedItem = null;
     }
@@ -688,7 +688,7 @@ public class UIGame : MonoSingleton<UIGame>
                 selectedItem = item;
                 selectedItem.SetPlayer(true);
                 selectedItem.SetBg(false, 0);
-                monsterTrans.DOLocalMove(item.gameObject.GetComponent<RectTransform>().localPosition, 0.1f); ;
+                monsterTrans.DOLocalMove(item.gameObject.GetComponent<RectTransform>().localPosition, 0.1f);
                 tipsReduce();
             }
             
@@ -911,7 +911,7 @@ public class UIGame : MonoSingleton<UIGame>
         monsterTrans.DORotate(Vector3.zero, 0);
         tailTrans.DOKill();
         tailTrans.DORotate(Vector3.zero, 0);
-        tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * 6 + levelInfo.player.v).transform.localPosition +new Vector3(0f,48f,0f);
+        tailTrans.localPosition = gridTrans.GetChild(levelInfo.player.h * MAX_SIZE + levelInfo.player.v).transform.localPosition +new Vector3(0f,48f,0f);
         tailTrans.DOLocalRotate(tailTrans.eulerAngles + new Vector3(0,0,30), 1).SetLoops(-1, LoopType.Yoyo);
         // The cap keeps pathList[i+1] in range. With 6 path entries, tipCount is limited to 5, so
         // i stops at 4.
@@ -929,19 +929,19 @@ public class UIGame : MonoSingleton<UIGame>
 
             if (x + 1 == nextx)
             {
-                gridTrans.GetChild(x * 6 + y).GetComponent<UIItem>().SetTip(true, 2);
+                gridTrans.GetChild(x * MAX_SIZE + y).GetComponent<UIItem>().SetTip(true, 2);
             }
             else if (x - 1 == nextx)
             {
-                gridTrans.GetChild(x * 6 + y).GetComponent<UIItem>().SetTip(true, 4);
+                gridTrans.GetChild(x * MAX_SIZE + y).GetComponent<UIItem>().SetTip(true, 4);
             }
             else if (y + 1 == nexty)
             {
-                gridTrans.GetChild(x * 6 + y).GetComponent<UIItem>().SetTip(true, 3);
+                gridTrans.GetChild(x * MAX_SIZE + y).GetComponent<UIItem>().SetTip(true, 3);
             }
             else if (y - 1 == nexty)
             {
-                gridTrans.GetChild(x * 6 + y).GetComponent<UIItem>().SetTip(true, 1);
+                gridTrans.GetChild(x * MAX_SIZE + y).GetComponent<UIItem>().SetTip(true, 1);
             }
         }
         // Each hint reveals three more steps. The first hint covers entries 1 to 3, the next 1 to
