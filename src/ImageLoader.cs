@@ -44,8 +44,8 @@ public class ImageLoader : Singleton<ImageLoader> {
 
 		if (url.IndexOf("?") != -1)
         {
-			string arr = url.Split('?')[0];
-			string imgName = arr.Substring(arr.LastIndexOf("/") + 1);
+			string urlPath = url.Split('?')[0];
+			string imgName = urlPath.Substring(urlPath.LastIndexOf("/") + 1);
 			string path = Application.persistentDataPath + "/imgs";
 			if (!Directory.Exists(path))
 			{
@@ -149,8 +149,8 @@ public class ImageLoader : Singleton<ImageLoader> {
 
 				if (url.IndexOf("?") != -1)
 				{
-					var arr = url.Split('?')[0];
-					var imgName = arr.Substring(arr.LastIndexOf("/") + 1);
+					var urlPath = url.Split('?')[0];
+					var imgName = urlPath.Substring(urlPath.LastIndexOf("/") + 1);
 					string path = Application.persistentDataPath + "/imgs";
 					if (!Directory.Exists(path))
 					{

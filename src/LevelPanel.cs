@@ -116,8 +116,8 @@ public class LevelPanel : MonoSingleton<LevelPanel>
             tmp.posList.Add(posInfo);
         }
         // Only the first entry of map_path_turn is read as the path drawn on the tile.
-        string[] correct_pathArr = jsonNode["map_path_turn"][0].ToString().Replace("\"", "").Split(',');
-        foreach (var pos in correct_pathArr)
+        string[] correctPathArr = jsonNode["map_path_turn"][0].ToString().Replace("\"", "").Split(',');
+        foreach (var pos in correctPathArr)
         {
             string[] posPart = pos.Split('-');
             PosInfo posInfo = new PosInfo();

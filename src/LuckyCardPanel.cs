@@ -88,7 +88,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             handbtn.onClick.AddListener(delegate ()
             {
                 print(handbtn.gameObject.name);
-                freeCardstartTurn(handbtn.gameObject);
+                freeCardStartTurn(handbtn.gameObject);
             });
         }
         // The second loop also resets the free cards' own rotation alongside preparing the video
@@ -103,12 +103,12 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
             handbtn.onClick.RemoveAllListeners();
             handbtn.onClick.AddListener(delegate ()
             {
-                videoCardstartTurn(handbtn.gameObject);
+                videoCardStartTurn(handbtn.gameObject);
             });
         }
     }
 
-    private void videoCardstartTurn(GameObject obj)
+    private void videoCardStartTurn(GameObject obj)
     {
         // isActive is true while showReward runs its flip, so clicks during that animation are
         // ignored.
@@ -126,7 +126,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
         }
         OnCloseCall(obj);
     }
-    private void freeCardstartTurn(GameObject obj)
+    private void freeCardStartTurn(GameObject obj)
     {
         if (isActive)
             return;
@@ -194,7 +194,7 @@ public class LuckyCardPanel : MonoSingleton<LuckyCardPanel>
         // The flip starts at once and does not wait for the response. The face texts are filled in
         // whenever the callback arrives.
         StartCoroutine(showReward(obj));
-        // Marking the card open blocks any further free flip, because freeCardstartTurn refuses
+        // Marking the card open blocks any further free flip, because freeCardStartTurn refuses
         // when any free card is open.
         obj.GetComponent<cardState>().state = CardState.open;
     }
