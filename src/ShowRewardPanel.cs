@@ -21,7 +21,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
     private Button showCloseBtn;                //兑换界面关闭按钮
     private int id;                             //兑换类型
     private ToggleGroup group;                  //组
-    private Button btn;                         //兑换按钮
+    private Button redeemBtn;                   //兑换按钮
     private GameObject obj;                     //预设
     private int type;                           //兑换类型
 
@@ -35,7 +35,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         showTrans = transform.Find("show").gameObject;
         rewardImg = transform.Find("show/reward").GetComponent<Image>();
         showCloseBtn = transform.Find("show/close").GetComponent<Button>();
-        btn = transform.Find("Button").GetComponent<Button>();
+        redeemBtn = transform.Find("Button").GetComponent<Button>();
         group = contentTrans.GetComponent<ToggleGroup>();
 
         // Fades and scales the stars toward full over one second, then back, looping forever.
@@ -45,7 +45,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
         star2.DOScale(Vector3.one, 1).SetLoops(-1, LoopType.Yoyo);
         closeBtn.onClick.AddListener(OnClickClose);
         showCloseBtn.onClick.AddListener(OnCloseShow);
-        btn.onClick.AddListener(OnClickBtn);
+        redeemBtn.onClick.AddListener(OnClickRedeem);
     }
 
     private void Update()
@@ -164,7 +164,7 @@ public class ShowRewardPanel : MonoSingleton<ShowRewardPanel>
     /// <summary>
     /// 兑换按钮点击
     /// </summary>
-    void OnClickBtn()
+    void OnClickRedeem()
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
         dic.Add("uid", ApplicationData.Instance.UID);
